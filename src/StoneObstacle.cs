@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class StoneObstacle : BubbleObstacle
+{
+    public override bool LateTakeHit(Bubble source)
+    {
+        return false;
+    }
+}
