@@ -62,7 +62,7 @@ public class Bubble : MonoBehaviour
 
             // An overriding obstacle replaces the color sprite. Edit mode needs DestroyImmediate
             // because ExecuteInEditMode runs this outside play.
-            if (bubble.renderMode == BubbleObstacle.RenderMode.OverrideBubble && _renderObject != null)
+            if (bubble.renderMode == BubbleObstacle.RenderMode.Replace && _renderObject != null)
             {
                 if (Application.isPlaying)
                     Destroy(_renderObject);

@@ -180,7 +180,7 @@ public class BubbleModel
 			&& obstacle != SpecialEffectType.Stone);
 	}
 
-    public static Color ColorToUnityColor(Color color)
+    public static UnityEngine.Color ColorToUnityColor(Color color)
     {
 
         switch (color)

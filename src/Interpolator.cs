@@ -1,6 +1,11 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+public interface Interpolator
+{
+	float Interpolate (float t);
+}
+
 public class InterpolatorFactory
 {
 	public const string DEFAULT = "ease-in-out 2";

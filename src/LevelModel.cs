@@ -36,7 +36,7 @@ public class LevelModel : ScriptableObject
 		for (int i = 0; i < this.stagedBubbles.Length / colCount; i++) {
 			for(int j = 0; j < colCount; j++) {
 				int index = ConvertTo1D (new Vector2Int (j, i), colCount);
-				BubbleModel instantiatedModel = this.stagedBubbles [index].Instantiate ();
+				BubbleModel instantiatedModel = this.stagedBubbles [index] == null ? null : this.stagedBubbles [index].Instantiate ();
 				lvl.stagedBubbles [index] = instantiatedModel;
 				if (instantiatedModel != null) {
 					bool hasSlime = false;

@@ -58,12 +58,12 @@ public class Prefs
         OnValueChange(key);
     }
 
-    public bool GetBool(string key, bool defaultValue)
+    public bool GetBool(string key, bool defaultValue = false)
     {
         return boolGetter(key, defaultValue);
     }
 
-    public string GetString(string key, string defaultValue)
+    public string GetString(string key, string defaultValue = "")
     {
         return stringGetter(key, defaultValue);
     }

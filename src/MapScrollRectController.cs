@@ -1,0 +1,75 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The scrolling level map: a button for each level up to the level count, going up from firstLevelY. Scrolls the
+/// content to a level, no higher than the limit of the open grade. An unlocked level's button starts that level.
+/// </summary>
+public class MapScrollRectController : MonoBehaviour
+{
+    public RectTransform content;
+    //关卡按钮的模板（不激活）
+    public GameObject levelButton;
+    public Sprite lockedSprite;
+    public Sprite unlockedSprite;
+    public float firstLevelY = -23000f;
+    public float levelSpacing = 115f;
+    public float[] columnX = { 0f, 220f, 0f, -220f };
+    //每个阶段可向上滚动到的位置，和最低的位置
+    public float[] limitValues;
+    public float maxValue = 23040f;
+
+    float mMinValue;
+
+    void Awake()
+    {
+        for (int i = 0; i < GameDataManager.instance.total_levels_count; i++)
+        {
+            GameObject button = Instantiate(levelButton, content);
+            button.name = "Level" + (i + 1);
+            button.SetActive(true);
+            button.GetComponent<RectTransform>().anchoredPosition = new Vector2(columnX[i % columnX.Length], firstLevelY + i * levelSpacing);
+            button.GetComponent<Image>().sprite = PrefsHelper.Instance.isLevelUnlocked(i) ? unlockedSprite : lockedSprite;
+            button.GetComponentInChildren<Text>().text = (i + 1).ToString();
+            SceneUtil.SetTagData(button, i);
+            SceneUtil.AttachNguiButton(button, OnClickLevel);
+        }
+    }
+
+    void OnClickLevel(GameObject button)
+    {
+        int levelId = SceneUtil.GetTagData(button);
+        if (PrefsHelper.Instance.isLevelUnlocked(levelId))
+        {
+            PrefsHelper.Instance.SetCurrentLevelId(levelId);
+            LayerManager.sInstance.PushLayer(LayerDef.LAYER_LOADGAME);
+        }
+    }
+
+    public void SetLimitValue(int grade)
+    {
+        mMinValue = limitValues[grade];
+    }
+
+    public void GoToLevel(int levelId, bool animate)
+    {
+        float value = Mathf.Clamp(-(firstLevelY + levelId * levelSpacing), mMinValue, maxValue);
+        if (animate)
+        {
+            iTween.ValueTo(gameObject, iTween.Hash(
+                "from", content.anchoredPosition.y,
+                "to", value,
+                "time", 0.5f,
+                "onupdate", "OnScroll"));
+        }
+        else
+        {
+            OnScroll(value);
+        }
+    }
+
+    void OnScroll(float value)
+    {
+        content.anchoredPosition = new Vector2(content.anchoredPosition.x, value);
+    }
+}

@@ -1,0 +1,7 @@
+public enum RenderingMode
+{
+    Opaque,
+    Cutout,
+    Fade,
+    Transparent,
+}

@@ -1,0 +1,146 @@
+// Stand-in for the iTween tweening plugin: a component that moves its object (or tweens a value) each frame.
+using System;
+using System.Collections;
+using UnityEngine;
+
+public class iTween : MonoBehaviour
+{
+    public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, spring }
+
+    public string tweenName;
+    bool isValue, isLocal, done;
+    Vector3 startPos, endPos;
+    float from, to, duration, elapsed;
+    EaseType ease;
+    GameObject updateTarget, completeTarget;
+    string onUpdate, onComplete;
+    object updateParams, completeParams;
+    bool hasUpdateParams, hasCompleteParams;
+
+    public static Hashtable Hash(params object[] args)
+    {
+        var table = new Hashtable();
+        for (int i = 0; i + 1 < args.Length; i += 2) table[args[i]] = args[i + 1];
+        return table;
+    }
+
+    public static void MoveTo(GameObject target, Hashtable args) { Launch(target, args, false, false); }
+    public static void MoveBy(GameObject target, Hashtable args) { Launch(target, args, false, true); }
+    public static void ValueTo(GameObject target, Hashtable args) { Launch(target, args, true, false); }
+
+    public static int Count(GameObject target)
+    {
+        int n = 0;
+        foreach (var t in target.GetComponents<iTween>()) if (t != null && !t.done) n++;
+        return n;
+    }
+
+    public static void Stop(GameObject target)
+    {
+        foreach (var t in target.GetComponents<iTween>()) t.Halt();
+    }
+
+    void Halt()
+    {
+        if (done) return;
+        done = true;
+        Destroy(this);
+    }
+
+    static Vector3 Vec(object o) { return o is Vector2 v2 ? (Vector3)v2 : (Vector3)o; }
+
+    static void Launch(GameObject target, Hashtable raw, bool isValue, bool by)
+    {
+        var args = new Hashtable(raw, StringComparer.OrdinalIgnoreCase);
+        if (!isValue)
+            foreach (var old in target.GetComponents<iTween>()) if (!old.isValue) old.Halt();
+
+        var t = target.AddComponent<iTween>();
+        t.isValue = isValue;
+        t.tweenName = args["name"] as string;
+        t.isLocal = args["islocal"] is bool local && local;
+        float distance;
+        if (isValue)
+        {
+            t.from = Convert.ToSingle(args["from"]);
+            t.to = Convert.ToSingle(args["to"]);
+            distance = MathF.Abs(t.to - t.from);
+        }
+        else
+        {
+            t.startPos = t.isLocal ? target.transform.localPosition : target.transform.position;
+            Vector3 v = by ? (args.Contains("amount") ? Vec(args["amount"]) : Vector3.zero)
+                           : (args.Contains("position") ? Vec(args["position"]) : t.startPos);
+            if (args.Contains("x")) v.x = Convert.ToSingle(args["x"]);
+            if (args.Contains("y")) v.y = Convert.ToSingle(args["y"]);
+            if (args.Contains("z")) v.z = Convert.ToSingle(args["z"]);
+            t.endPos = by ? t.startPos + v : v;
+            distance = Vector3.Distance(t.startPos, t.endPos);
+        }
+
+        if (args.Contains("time")) t.duration = Convert.ToSingle(args["time"]);
+        else if (args.Contains("speed"))
+        {
+            float speed = Convert.ToSingle(args["speed"]);
+            t.duration = speed > 0 ? distance / speed : 0;
+        }
+        else t.duration = 1f;
+
+        object e = args["easetype"];
+        t.ease = e is EaseType et ? et
+               : e is string s && Enum.TryParse(s, true, out EaseType parsed) ? parsed : EaseType.easeOutQuad;
+
+        t.onUpdate = args["onupdate"] as string;
+        t.updateTarget = args["onupdatetarget"] as GameObject ?? target;
+        t.hasUpdateParams = args.Contains("onupdateparams");
+        t.updateParams = args["onupdateparams"];
+        t.onComplete = args["oncomplete"] as string;
+        t.completeTarget = args["oncompletetarget"] as GameObject ?? target;
+        t.hasCompleteParams = args.Contains("oncompleteparams");
+        t.completeParams = args["oncompleteparams"];
+    }
+
+    static float Ease(EaseType type, float p)
+    {
+        switch (type)
+        {
+            case EaseType.easeInQuad: return p * p;
+            case EaseType.easeOutQuad: return p * (2 - p);
+            case EaseType.easeInOutQuad: return p < 0.5f ? 2 * p * p : 1 - 2 * (1 - p) * (1 - p);
+            case EaseType.spring: return 1 - (1 - p) * (1 - p) * (1 - p) * MathF.Cos(3 * MathF.PI * p);
+            default: return p;
+        }
+    }
+
+    static void Send(GameObject target, string method, bool hasParam, object param)
+    {
+        if (string.IsNullOrEmpty(method) || target == null) return;
+        if (hasParam) target.SendMessage(method, param);
+        else target.SendMessage(method);
+    }
+
+    void Update()
+    {
+        if (done) return;
+        elapsed += Time.deltaTime;
+        bool last = elapsed >= duration - 1e-5f;
+        float k = last ? 1f : Ease(ease, elapsed / duration);
+
+        if (isValue)
+        {
+            float value = last ? to : from + (to - from) * k;
+            Send(updateTarget, onUpdate, true, value);
+        }
+        else
+        {
+            Vector3 pos = last ? endPos : startPos + (endPos - startPos) * k;
+            if (isLocal) transform.localPosition = pos;
+            else transform.position = pos;
+            Send(updateTarget, onUpdate, hasUpdateParams, updateParams);
+        }
+
+        if (!last || done) return; // not yet at the end, or stopped by the onupdate callback
+        Halt();
+        Send(completeTarget, onComplete, hasCompleteParams, completeParams);
+    }
+}
