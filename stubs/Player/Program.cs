@@ -9,6 +9,8 @@ public static class Program
 {
     public const string FIRST_SCENE = "Start";
     public const string LOAD_SCENE = "LoadScene";
+    /// Game time run at the start (up to the map) and after a click (a button's click animation).
+    const float START_SECONDS = 0.5f, CLICK_SECONDS = 0.2f;
 
     /// The two scenes of the build: the first holds a GameDataManager and the Factory, LoadScene the GameMain prefab.
     public static void RegisterScenes()
@@ -27,7 +29,7 @@ public static class Program
         if (data >= 0 && data + 1 < args.Length) Application.persistentDataPath = Path.GetFullPath(args[data + 1]);
         RegisterScenes();
         Host.LoadScene(FIRST_SCENE);
-        Host.Step();
+        Host.Run(START_SECONDS);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -59,7 +61,7 @@ public static class Program
                 Host.Tap(new Vector2(Number(words[1]), Number(words[2])));
                 break;
             case "click":
-                if (Host.Click(words[1])) Host.Step();
+                if (Host.Click(words[1])) Host.Run(CLICK_SECONDS);
                 else Console.WriteLine("no active button " + words[1]);
                 break;
             case "key":
