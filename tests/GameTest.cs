@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -47,5 +49,60 @@ public abstract class GameTest
     protected static T Find<T>() where T : Object
     {
         return Object.FindObjectOfType<T>();
+    }
+}
+
+/// Small levels written in the tests: a row is cells split by spaces, "_" empty, letters colours
+/// (R B G Y P O), "*" chain, "~" water, "s" stone, "d" diamond, "%" slime.
+public static class TestLevel
+{
+    public static LevelModel Make(int moves, params string[] rows)
+    {
+        var level = ScriptableObject.CreateInstance<LevelModel>();
+        level.moves = moves;
+        level.stars = new[] { 10, 20, 30 };
+        level.stagedBubbles = rows.SelectMany(r => r.Split(' ')).Select(Cell).ToArray();
+        return level;
+    }
+
+    static BubbleModel Cell(string token)
+    {
+        if (token == "_") return null;
+        return new BubbleModel
+        {
+            colors = token.Where(char.IsUpper).Select(c => (BubbleModel.Color)"_BGRYPO".IndexOf(c)).ToArray(),
+            specialEffectTypes = token.Where(c => !char.IsUpper(c)).Select(c => (BubbleModel.SpecialEffectType)"_*%sd~".IndexOf(c)).ToArray(),
+        };
+    }
+
+    /// Plays the level in the game view as GameView.PlayLevel does, until the first bubble can be shot.
+    public static void Play(GameView view, LevelModel level)
+    {
+        view.ClearBubbles();
+        view.emitter.InitParam();
+        GameScoreManager.Instance.FixStarPos(level.stars);
+        view.LoadLevel(level);
+        view.StartGame(true);
+        Host.Run(3f);
+    }
+
+    /// Gives the emitter's first bubble this colour, as GameView.ChangeBubbleColor does for the next ones.
+    public static void SetFirstColor(GameView view, BubbleModel.Color color)
+    {
+        var first = view.emitter.firstBubble;
+        first.bubbleModel.colors[0] = color;
+        first.GetComponentInChildren<ColorBubble>().SetColors(first.bubbleModel.colors);
+    }
+
+    public static List<Bubble> Bubbles(GameView view)
+    {
+        return view._bubbleRows.SelectMany(r => r.bubbles).Where(b => b != null).ToList();
+    }
+
+    /// A finger down aiming at the world point, lifted the next frame, then the shot's flight and its effects.
+    public static void Shoot(Vector3 target, float seconds = 2f)
+    {
+        Host.Tap(new Vector2((target.x + 5.4f) * 100, (target.y + 9.6f) * 100));
+        Host.Run(seconds);
     }
 }
