@@ -7,6 +7,8 @@ using UnityEngine;
 public class LayerManager : MonoBehaviour
 {
     public const string LAYER_DIR = "Layers/Prefab/";
+    //关闭的对话框在这段时间后才销毁，它开始的事情（如重玩）可以做完
+    public const float DISMISS_TIME = 0.3f;
 
     public static LayerManager sInstance;
 
@@ -70,7 +72,7 @@ public class LayerManager : MonoBehaviour
         }
         mLayers.RemoveAt(index);
         layer.OnHide();
-        Destroy(layer.gameObject);
+        Destroy(layer.gameObject, DISMISS_TIME);
         if (index == mLayers.Count && mLayers.Count > 0)
         {
             mLayers[mLayers.Count - 1].OnTranslucentShow();

@@ -75,13 +75,13 @@ public class StartTests : GameTest
         Click("Setting");
         Assert.NotNull(Find<SettingDialog>());
         Host.PressKey(KeyCode.Escape);
-        Host.Step();
+        Host.Run(0.4f);
         Assert.Null(Find<SettingDialog>());
 
         Click("Daily");
         Assert.NotNull(Find<DailyRewardDialog>());
         Host.PressKey(KeyCode.Escape);
-        Host.Step();
+        Host.Run(0.4f);
 
         Click("Evaluate");
         Assert.Contains("Application.OpenURL: market://details?id=" + Application.identifier, Host.Log);
@@ -89,10 +89,10 @@ public class StartTests : GameTest
         Click("Under");
         Assert.Equal("Developing,coming soon", Find<RewardDialog>().m_Info.text);
         Host.PressKey(KeyCode.Escape);
-        Host.Step();
+        Host.Run(0.4f);
         var map = Find<MapLayer>();
         Host.PressKey(KeyCode.Escape);
-        Host.Step();
+        Host.Run(0.4f);
         Assert.True(Find<MapLayer>() == map);
         Assert.Null(Find<RewardDialog>());
         Assert.Empty(Host.Errors);
@@ -132,7 +132,7 @@ public class StartTests : GameTest
 
         Host.Run(2f);
         Host.PressKey(KeyCode.Escape);
-        Host.Step();
+        Host.Run(0.4f);
         Assert.NotNull(Find<MapLayer>());
         Assert.Null(Find<GameView>());
         Assert.Empty(Host.Errors);
