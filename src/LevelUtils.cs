@@ -32,6 +32,7 @@ public class LevelUtils
 
     public static void SaveLevel(int levelId, LevelModel model)
     {
+        CreateOrReplaceAsset(model, LEVEL_DIR + levelId + ".asset");
     }
 
     public static LevelManifest LoadLevelManifest()
@@ -46,10 +47,12 @@ public class LevelUtils
 
     public static void SaveLevelManifest(LevelManifest manifest)
     {
+        CreateOrReplaceAsset(manifest, LEVEL_DIR + "manifest.asset");
     }
 
     public static T CreateOrReplaceAsset<T>(T asset, string path) where T : ScriptableObject
     {
-        return null;
+        System.IO.File.WriteAllText(path, "{\"type\": \"" + typeof(T).Name + "\", " + JsonUtility.ToJson(asset).Substring(1));
+        return asset;
     }
 }

@@ -60,6 +60,13 @@ public class SceneUtil
 
     public static void RemoveEditorOnlyObjects(GameObject root)
     {
+        foreach (GameObject go in FindGameObjectsWithTag(root, TagDef.TAG_EDITOR_ONLY))
+        {
+            if (go != root)
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+        }
     }
 
     /// <summary>

@@ -78,6 +78,17 @@ namespace UnityEngine
         static int ReadBigEndian(byte[] b, int at) { return b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]; }
     }
 
+    public static class JsonUtility
+    {
+        /// The fields Unity would serialise, as JSON (enums as numbers, object references as null).
+        public static string ToJson(object obj)
+        {
+            var stream = new MemoryStream();
+            using (var writer = new Utf8JsonWriter(stream)) Serializer.Write(writer, obj, true);
+            return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+        }
+    }
+
     public class TextAsset : Object
     {
         public TextAsset(string text) { this.text = text; }
@@ -345,6 +356,33 @@ namespace UnityEngine.StandIn
             if (t.IsValueType && t.Namespace == "UnityEngine") return true;
             return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t)
                 && !(t.Namespace ?? "").StartsWith("System");
+        }
+
+        internal static void Write(Utf8JsonWriter w, object value, bool root = false)
+        {
+            switch (value)
+            {
+                case null: w.WriteNullValue(); return;
+                case Object _ when !root: w.WriteNullValue(); return;
+                case string s: w.WriteStringValue(s); return;
+                case bool b: w.WriteBooleanValue(b); return;
+                case Enum e: w.WriteNumberValue(System.Convert.ToInt64(e)); return;
+                case IList list:
+                    w.WriteStartArray();
+                    foreach (var item in list) Write(w, item);
+                    w.WriteEndArray();
+                    return;
+            }
+            if (value.GetType().IsPrimitive) { w.WriteNumberValue(System.Convert.ToDouble(value)); return; }
+            w.WriteStartObject();
+            for (var t = value.GetType(); t != null && !sStopTypes.Contains(t); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!IsSerialized(f)) continue;
+                    w.WritePropertyName(f.Name);
+                    Write(w, f.GetValue(value));
+                }
+            w.WriteEndObject();
         }
 
         static object CopyValue(object value, Dictionary<Object, Object> map)
