@@ -711,7 +711,7 @@ public class GameView : MonoBehaviour
 			yield return new WaitForSeconds(2f);
 		} else {
 			_emitter.PushUpBubble(_emitter.colorRange, true);
-			_emitter.PushUpBubble(_emitter.colorRange);
+			_emitter.PushUpBubble(_emitter.colorRange, false);
 			yield return new WaitForSeconds(0.5f);
 		}
 	}

@@ -149,11 +149,14 @@ public class SpecialTests : GameTest
         Assert.Equal(5, view.emitter.bubbleCount);
         Assert.Equal(GameView.EnergyBeam_TotalCount, view.emitter.beamBubbleCount);
         Assert.NotNull(view.emitter.firstBubble);
-        int count = TestLevel.Bubbles(view).Count;
-        TestLevel.SetFirstColor(view, BubbleModel.Color.Yellow);
-        TestLevel.Shoot(view.GetCellCenterWorldPosition(3, 0));
-        Assert.Equal(count + 1, TestLevel.Bubbles(view).Count);
-        Assert.Equal(4, view.emitter.bubbleCount);
+        Assert.NotNull(view.emitter.secondBubble);
+        for (int move = 5; move > 0; move--)
+        {
+            Assert.Null(Find<BubbleBuyDialog>());
+            TestLevel.SetFirstColor(view, BubbleModel.Color.Yellow);
+            TestLevel.Shoot(new Vector3(-5f, -2f));
+        }
+        Assert.NotNull(Find<BubbleBuyDialog>());
         Assert.Empty(Host.Errors);
     }
 
