@@ -1,5 +1,6 @@
 // Stands in for Unity's 2D physics: LayerMask, Collider2D (circle, box), RaycastHit2D, Physics2D casts and Rigidbody2D.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -13,7 +14,6 @@ namespace UnityEngine
         }
 
         int m_Mask;
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
 
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
@@ -23,11 +23,6 @@ namespace UnityEngine
             for (int i = 0; i < names.Length; i++)
                 if (names[i] != null && names[i] == layerName) return i;
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < names.Length && names[layer] != null ? names[layer] : "";
         }
 
         public static int GetMask(params string[] layerNames)
@@ -165,19 +160,13 @@ namespace UnityEngine
 
     public struct RaycastHit2D
     {
-        public Vector2 centroid { get; set; }
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Collider2D collider { get; set; }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody2D rigidbody { get { return collider != null ? collider.GetComponent<Rigidbody2D>() : null; } }
 
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
-
-    public enum ForceMode2D { Force = 0, Impulse = 1 }
 
     public class Rigidbody2D : Component
     {
@@ -186,20 +175,16 @@ namespace UnityEngine
         public float mass = 1f;
         internal Vector2 pendingForce;
 
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        /// The force acts over the next simulation step.
+        public void AddForce(Vector2 force)
         {
-            float m = mass > 0f ? mass : 1f;
-            if (mode == ForceMode2D.Impulse)
-                velocity = new Vector2(velocity.x + force.x / m, velocity.y + force.y / m);
-            else
-                pendingForce = new Vector2(pendingForce.x + force.x, pendingForce.y + force.y);
+            pendingForce = new Vector2(pendingForce.x + force.x, pendingForce.y + force.y);
         }
     }
 
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = ~0;
         public static Vector2 gravity = new Vector2(0f, -9.81f);
 
         const float ContactEpsilon = 1e-5f;
@@ -256,20 +241,12 @@ namespace UnityEngine
                 result.Add(new RaycastHit2D
                 {
                     collider = col,
-                    centroid = new Vector2(origin.x + d.x * t, origin.y + d.y * t),
                     point = p,
                     normal = n,
                     distance = t,
-                    fraction = float.IsPositiveInfinity(distance) || distance <= 0f ? 0f : t / distance,
                 });
             }
-            // stable: equal distances keep the order the colliders were found in
-            var sorted = new List<KeyValuePair<int, RaycastHit2D>>();
-            for (int i = 0; i < result.Count; i++) sorted.Add(new KeyValuePair<int, RaycastHit2D>(i, result[i]));
-            sorted.Sort((a, b) => { int c = a.Value.distance.CompareTo(b.Value.distance); return c != 0 ? c : a.Key.CompareTo(b.Key); });
-            var arr = new RaycastHit2D[sorted.Count];
-            for (int i = 0; i < arr.Length; i++) arr[i] = sorted[i].Value;
-            return arr;
+            return result.OrderBy(h => h.distance).ToArray();
         }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
