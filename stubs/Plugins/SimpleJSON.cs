@@ -54,16 +54,9 @@ namespace SimpleJSON
             get { return int.TryParse(Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? i : (int)AsFloat; }
         }
 
-        public bool AsBool
-        {
-            get { return bool.TryParse(Value, out bool b) ? b : AsFloat != 0f; }
-        }
-
         public JSONArray AsArray { get { return this as JSONArray; } }
 
         public static implicit operator string(JSONNode node) { return node == (object)null ? null : node.Value; }
-
-        public override string ToString() { return Value; }
     }
 
     public class JSONArray : JSONNode

@@ -5,9 +5,8 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, spring }
+    public enum EaseType { linear, easeOutQuad }
 
-    public string tweenName;
     bool isValue, isLocal, done;
     Vector3 startPos, endPos;
     float from, to, duration, elapsed;
@@ -57,7 +56,6 @@ public class iTween : MonoBehaviour
 
         var t = target.AddComponent<iTween>();
         t.isValue = isValue;
-        t.tweenName = args["name"] as string;
         t.isLocal = args["islocal"] is bool local && local;
         float distance;
         if (isValue)
@@ -71,9 +69,6 @@ public class iTween : MonoBehaviour
             t.startPos = t.isLocal ? target.transform.localPosition : target.transform.position;
             Vector3 v = by ? (args.Contains("amount") ? Vec(args["amount"]) : Vector3.zero)
                            : (args.Contains("position") ? Vec(args["position"]) : t.startPos);
-            if (args.Contains("x")) v.x = Convert.ToSingle(args["x"]);
-            if (args.Contains("y")) v.y = Convert.ToSingle(args["y"]);
-            if (args.Contains("z")) v.z = Convert.ToSingle(args["z"]);
             t.endPos = by ? t.startPos + v : v;
             distance = Vector3.Distance(t.startPos, t.endPos);
         }
@@ -86,9 +81,7 @@ public class iTween : MonoBehaviour
         }
         else t.duration = 1f;
 
-        object e = args["easetype"];
-        t.ease = e is EaseType et ? et
-               : e is string s && Enum.TryParse(s, true, out EaseType parsed) ? parsed : EaseType.easeOutQuad;
+        t.ease = args["easetype"] is EaseType ease ? ease : EaseType.easeOutQuad;
 
         t.onUpdate = args["onupdate"] as string;
         t.updateTarget = args["onupdatetarget"] as GameObject ?? target;
@@ -104,10 +97,7 @@ public class iTween : MonoBehaviour
     {
         switch (type)
         {
-            case EaseType.easeInQuad: return p * p;
             case EaseType.easeOutQuad: return p * (2 - p);
-            case EaseType.easeInOutQuad: return p < 0.5f ? 2 * p * p : 1 - 2 * (1 - p) * (1 - p);
-            case EaseType.spring: return 1 - (1 - p) * (1 - p) * (1 - p) * MathF.Cos(3 * MathF.PI * p);
             default: return p;
         }
     }

@@ -240,10 +240,6 @@ namespace UnityEngine.StandIn
         {
             sInvokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
         }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return sInvokes.Any(i => i.owner == (object)owner && i.method == method);
-        }
 
         static void RunInvokes()
         {

@@ -149,7 +149,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material[] sharedMaterials = new Material[0];
         bool mInstanced;
 
@@ -182,7 +181,6 @@ namespace UnityEngine
         public int positionCount;
         Vector3[] mPositions = new Vector3[0];
         public void SetPositions(Vector3[] positions) { mPositions = (Vector3[])positions.Clone(); }
-        public Vector3 GetPosition(int index) { return mPositions[index]; }
     }
 
     public class TrailRenderer : Renderer { }
@@ -199,10 +197,7 @@ namespace UnityEngine
         public AudioClip clip;
         public bool mute;
         public bool loop;
-        public float volume = 1f;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
         public void PlayOneShot(AudioClip oneShot) { }
     }
 
@@ -274,6 +269,5 @@ namespace UnityEngine.Rendering
     public class SortingGroup : Behaviour
     {
         public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
 }

@@ -27,16 +27,6 @@ namespace UnityEngine.StandIn
             for (int i = 0; i < frames; i++) Engine.Step();
         }
 
-        /// Steps frames until the condition holds; false when it did not within maxSeconds.
-        public static bool RunUntil(Func<bool> condition, float maxSeconds)
-        {
-            for (int i = 0; i < maxSeconds * 60f; i++)
-            {
-                if (condition()) return true;
-                Engine.Step();
-            }
-            return condition();
-        }
 
         public static void TouchDown(Vector2 screenPoint) { Input.sPendingDown = true; Input.sPendingPosition = screenPoint; }
         public static void TouchMove(Vector2 screenPoint) { Input.sPendingPosition = screenPoint; }

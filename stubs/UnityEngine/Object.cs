@@ -73,7 +73,6 @@ namespace UnityEngine
         internal override string GetName() { return mGameObject.name; }
         internal override void SetName(string value) { mGameObject.name = value; }
 
-        public bool CompareTag(string t) { return mGameObject.tag == t; }
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
@@ -96,7 +95,6 @@ namespace UnityEngine
             get { return mEnabled; }
             set { if (mEnabled != value) { mEnabled = value; Engine.UpdateEnabledState(this); } }
         }
-        public bool isActiveAndEnabled { get { return mEnabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -108,7 +106,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
         public void CancelInvoke() { Engine.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -162,7 +159,6 @@ namespace UnityEngine
             Engine.ApplyActivation(before);
         }
 
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -241,7 +237,6 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return Engine.AllSceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get { return time; } }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
@@ -23,7 +22,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
@@ -57,7 +55,6 @@ namespace UnityEngine
 
         public static int touchCount { get { return sTouch.HasValue ? 1 : 0; } }
         public static Touch[] touches { get { return sTouch.HasValue ? new[] { sTouch.Value } : new Touch[0]; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetKeyDown(KeyCode key) { return sKeysDown.Contains(key); }
     }
 
@@ -95,7 +92,6 @@ namespace UnityEngine
             Console.WriteLine(line);
         }
         public static void Log(object message) { Write(message?.ToString() ?? "Null", false); }
-        public static void LogWarning(object message) { Write("Warning: " + message, false); }
         public static void LogError(object message) { Write("Error: " + message, true); }
         public static void LogException(Exception exception) { Write("Exception: " + exception, true); }
     }
@@ -123,15 +119,10 @@ namespace UnityEngine
             Save();
         }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue = 0)
         {
             return sValues.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out var i) ? i : defaultValue;
-        }
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return sValues.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
         }
         public static string GetString(string key, string defaultValue = "")
         {
@@ -139,7 +130,6 @@ namespace UnityEngine
         }
         public static bool HasKey(string key) { return sValues.ContainsKey(key); }
         public static void DeleteKey(string key) { sValues.Remove(key); Save(); }
-        public static void DeleteAll() { sValues.Clear(); Save(); }
         public static void Save()
         {
             if (sDirectory == null) return;
@@ -150,14 +140,12 @@ namespace UnityEngine
 
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get { return StandIn.Engine.sPendingScene == null; } }
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
 
         public static Camera main
@@ -165,24 +153,15 @@ namespace UnityEngine
             get
             {
                 return Engine.SceneObjects(typeof(Camera), false).Cast<Camera>()
-                    .FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+                    .FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
             }
         }
-
-        public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             var c = transform.position;
             float unitsPerPixel = orthographicSize * 2f / Screen.height;
             return new Vector3(c.x + (p.x - Screen.width / 2f) * unitsPerPixel, c.y + (p.y - Screen.height / 2f) * unitsPerPixel, c.z + p.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 p)
-        {
-            var c = transform.position;
-            float pixelsPerUnit = Screen.height / (orthographicSize * 2f);
-            return new Vector3((p.x - c.x) * pixelsPerUnit + Screen.width / 2f, (p.y - c.y) * pixelsPerUnit + Screen.height / 2f, p.z - c.z);
         }
     }
 
@@ -197,8 +176,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 

@@ -86,7 +86,6 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public Material material;
-        public bool raycastTarget = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
@@ -138,7 +137,6 @@ namespace UnityEngine.UI
         public float defaultSpriteDPI = 96f;
         public float referencePixelsPerUnit = 100f;
         public Unit physicalUnit = Unit.Points;
-        public Vector2 referenceResolution = new Vector2(1080, 1920);
     }
 
     public class GraphicRaycaster : BaseRaycaster
