@@ -3,6 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The one stack of layers on the main canvas. A pushed full layer replaces the stack, a Dialog stacks on top.
+/// A full layer is made once and shown again when it is pushed again.
 /// </summary>
 public class LayerManager : MonoBehaviour
 {
@@ -15,6 +16,7 @@ public class LayerManager : MonoBehaviour
     public Transform m_Canvas;
 
     List<LayerMain> mLayers = new List<LayerMain>();
+    Dictionary<string, LayerMain> mFullLayers = new Dictionary<string, LayerMain>();
 
     void Awake()
     {
@@ -31,30 +33,54 @@ public class LayerManager : MonoBehaviour
 
     public LayerMain PushLayer(string name, Message msg = null)
     {
+        LayerMain layer;
+        if (mFullLayers.TryGetValue(name, out layer) && layer != null)
+        {
+            return ShowLayer(layer, msg);
+        }
         GameObject prefab = Resources.Load<GameObject>(LAYER_DIR + name);
         if (prefab == null)
         {
             prefab = Resources.Load<GameObject>(ResourceDef.DIALOGS + name);
         }
-        return AddLayer(prefab, msg);
+        layer = AddLayer(prefab, msg);
+        if (!(layer is Dialog))
+        {
+            mFullLayers[name] = layer;
+        }
+        return layer;
     }
 
     public LayerMain AddLayer(GameObject prefab, Message msg = null)
     {
         LayerMain layer = Instantiate(prefab, m_Canvas).GetComponent<LayerMain>();
         layer.m_GameMain = GameMain.Instance;
+        SceneUtil.AttachNguiButtonsInViewTree(layer.transform, layer.OnClick);
+        return ShowLayer(layer, msg);
+    }
+
+    //全屏层替换整个栈：对话框销毁，全屏层隐藏以便再次显示
+    LayerMain ShowLayer(LayerMain layer, Message msg)
+    {
         if (!(layer is Dialog))
         {
             foreach (LayerMain old in mLayers)
             {
                 old.OnHide();
-                Destroy(old.gameObject);
+                if (old is Dialog)
+                {
+                    Destroy(old.gameObject);
+                }
+                else
+                {
+                    old.gameObject.SetActive(false);
+                }
             }
             mLayers.Clear();
+            layer.gameObject.SetActive(true);
         }
         layer.GetComponent<Canvas>().sortingOrder = mLayers.Count * 100;
         mLayers.Add(layer);
-        SceneUtil.AttachNguiButtonsInViewTree(layer.transform, layer.OnClick);
         if (msg != null)
         {
             layer.HandleMessage(msg);

@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The scrolling level map: a button for each level up to the level count, going up from firstLevelY. Scrolls the
-/// content to a level, no higher than the limit of the open grade. An unlocked level's button starts that level.
+/// content to a level, no higher than the limit of the open grade. An unlocked level's button starts that level; a
+/// button shows its level unlocked as soon as it is.
 /// </summary>
 public class MapScrollRectController : MonoBehaviour
 {
@@ -20,6 +22,7 @@ public class MapScrollRectController : MonoBehaviour
     public float maxValue = 23040f;
 
     float mMinValue;
+    List<System.Action<string>> mUnlockListeners = new List<System.Action<string>>();
 
     void Awake()
     {
@@ -29,10 +32,22 @@ public class MapScrollRectController : MonoBehaviour
             button.name = "Level" + (i + 1);
             button.SetActive(true);
             button.GetComponent<RectTransform>().anchoredPosition = new Vector2(columnX[i % columnX.Length], firstLevelY + i * levelSpacing);
-            button.GetComponent<Image>().sprite = PrefsHelper.Instance.isLevelUnlocked(i) ? unlockedSprite : lockedSprite;
+            int levelId = i;
+            System.Action<string> onUnlock = key => button.GetComponent<Image>().sprite = PrefsHelper.Instance.isLevelUnlocked(levelId) ? unlockedSprite : lockedSprite;
+            onUnlock(null);
+            PrefsHelper.Instance.AddUnlockLevelListener(i, onUnlock);
+            mUnlockListeners.Add(onUnlock);
             button.GetComponentInChildren<Text>().text = (i + 1).ToString();
             SceneUtil.SetTagData(button, i);
             SceneUtil.AttachNguiButton(button, OnClickLevel);
+        }
+    }
+
+    void OnDestroy()
+    {
+        for (int i = 0; i < mUnlockListeners.Count; i++)
+        {
+            PrefsHelper.Instance.RemoveUnlockLevelListener(i, mUnlockListeners[i]);
         }
     }
 

@@ -71,18 +71,22 @@ public class PlayTests : GameTest
     }
 
     [Fact]
-    public void PoppingWhatHoldsABubbleDropsIt()
+    public void PoppingWhatHoldsBubblesDropsThemWithATip()
     {
         var view = PlayLevel(1);
-        TestLevel.Play(view, TestLevel.Make(20, "R R _ _ _ _ _ _ _ B B", "B _ _ _ _ _ _ _ _ _ _"));
-        var hanging = view.GetBubbleAtCell(1, 0);
+        var hanging = "B _ _ _ _ _ _ _ _ _ _";
+        TestLevel.Play(view, TestLevel.Make(20, "R R _ _ _ _ _ _ _ G G", hanging, hanging, hanging, hanging, hanging));
+        var held = Enumerable.Range(1, 5).Select(r => view.GetBubbleAtCell(r, 0)).ToList();
         TestLevel.SetFirstColor(view, BubbleModel.Color.Red);
         TestLevel.Shoot(view.GetCellCenterWorldPosition(1, 1), 0.7f);
         Assert.Null(view.GetBubbleAtCell(0, 0));
-        Assert.True(hanging != null && hanging.GetComponent<Rigidbody2D>() != null);
-        Assert.Equal(MathHelper.GetScoreByHit(3) + MathHelper.GetScoreByDrop(1), GameScoreManager.Instance.CurrentScore);
+        Assert.All(held, b => Assert.True(b != null && b.GetComponent<Rigidbody2D>() != null));
+        Assert.Equal(2, TestLevel.Bubbles(view).Count);
+        Assert.Equal(MathHelper.GetScoreByHit(3) + MathHelper.GetScoreByDrop(5), GameScoreManager.Instance.CurrentScore);
+        Assert.Equal("Good! 5 dropped", Find<DropTipDialog>().tipText.text);
+        Assert.Equal(5, view.emitter.dropBubbleCount);
         Host.Run(5f);
-        Assert.True(hanging == null);
+        Assert.All(held, b => Assert.True(b == null));
     }
 
     [Fact]
@@ -153,16 +157,17 @@ public class PlayTests : GameTest
     [Fact]
     public void PassButtonAndTestLevelKey()
     {
-        var view = PlayLevel(0);
-        Click("pass");
-        Assert.Equal(1, PrefsHelper.Instance.GetLevelScore(0));
-        Assert.Equal(1, PrefsHelper.Instance.GetCurrentLevelId());
-        Assert.NotNull(Find<MapLayer>());
-
+        StartGame();
         PlayerPrefs.SetInt("test_level", 3);
         Click("Level1");
         Host.Run(2f);
         Assert.False(PlayerPrefs.HasKey("test_level"));
         Assert.Equal(LevelUtils.LoadLevel(3).stagedBubbles.Count(b => b != null), TestLevel.Bubbles(Find<GameView>()).Count);
+
+        Click("pass");
+        Assert.Equal(1, PrefsHelper.Instance.GetLevelScore(0));
+        Assert.Equal(1, PrefsHelper.Instance.GetCurrentLevelId());
+        Assert.NotNull(Find<MapLayer>());
+        Assert.Null(Find<GameView>());
     }
 }

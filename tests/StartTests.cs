@@ -55,6 +55,22 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void MapShownAgainScrollsToTheCurrentLevel()
+    {
+        PrefsHelper.Instance.UnlockLevel(1);
+        PrefsHelper.Instance.UnlockLevel(3);
+        StartGame();
+        var map = Find<MapScrollRectController>();
+        Assert.Equal(-(map.firstLevelY + 3 * map.levelSpacing), map.content.anchoredPosition.y, 2);
+        Click("Level2");
+        Host.Run(3f);
+        Host.PressKey(KeyCode.Escape);
+        Host.Step();
+        Assert.Same(map, Find<MapScrollRectController>());
+        Assert.Equal(-(map.firstLevelY + 1 * map.levelSpacing), map.content.anchoredPosition.y, 2);
+    }
+
+    [Fact]
     public void SideButtonsSlideOutAndBack()
     {
         StartGame();
