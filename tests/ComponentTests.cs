@@ -94,13 +94,19 @@ public class ComponentTests : GameTest
     }
 
     [Fact]
-    public void AnimationEndEventCameraFitAndVelocityIndicator()
+    public void AnimationEndSwitchCameraFitAndVelocityIndicator()
     {
         var events = new GameObject("anim").AddComponent<AnimationEvent>();
         int ends = 0;
         AnimationEvent.Instance.OnAnimationEndHnadler += () => ends++;
         events.SendMessage("OnAnimationEnd");
         Assert.Equal(1, ends);
+
+        var toggle = events.gameObject.AddComponent<SimpleSwitch>();
+        toggle.m_On = new GameObject("on");
+        toggle.m_Off = new GameObject("off");
+        toggle.Switch(true);
+        Assert.True(toggle.m_Off.activeSelf && !toggle.m_On.activeSelf);
 
         var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
         camera.orthographicSize = 9.6f;
