@@ -802,6 +802,7 @@ public class GameView : MonoBehaviour
 		int id = PrefsHelper.Instance.GetCurrentLevelId();
 		GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, "Level " + (id + 1));
 		_emitter.SetMsg(3);
+		BuyNormalBubbleTip.Instance.HideBuyButton(false);
 		LayerManager.sInstance.PushLayer("BubbleBuyDialog", msg);
 	}
 

@@ -98,6 +98,8 @@ public class LayerManager : MonoBehaviour
         }
         mLayers.RemoveAt(index);
         layer.OnHide();
+        //关闭即不再显示，也不再挡住触摸
+        layer.GetComponent<Canvas>().enabled = false;
         Destroy(layer.gameObject, DISMISS_TIME);
         if (index == mLayers.Count && mLayers.Count > 0)
         {

@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
 /// The scrolling level map: a button for each level up to the level count, going up from firstLevelY. Scrolls the
 /// content to a level, no higher than the limit of the open grade. An unlocked level's button starts that level; a
-/// button shows its level unlocked as soon as it is.
+/// button shows its level unlocked as soon as it is. A finger dragged on the map scrolls it within the same limits,
+/// the side buttons slide out while it drags.
 /// </summary>
 public class MapScrollRectController : MonoBehaviour
 {
@@ -23,6 +25,11 @@ public class MapScrollRectController : MonoBehaviour
 
     float mMinValue;
     List<System.Action<string>> mUnlockListeners = new List<System.Action<string>>();
+
+    //按下的位置在地图上（没有被对话框挡住）时才拖动
+    bool mPressed;
+    bool mDragging;
+    float mLastY;
 
     void Awake()
     {
@@ -49,6 +56,48 @@ public class MapScrollRectController : MonoBehaviour
         {
             PrefsHelper.Instance.RemoveUnlockLevelListener(i, mUnlockListeners[i]);
         }
+    }
+
+    void Update()
+    {
+        if (Input.touchCount != 1)
+        {
+            return;
+        }
+        Touch touch = Input.touches[0];
+        if (touch.phase == TouchPhase.Began)
+        {
+            mPressed = IsOnMap(touch.position);
+            mLastY = touch.position.y;
+        }
+        else if (touch.phase == TouchPhase.Moved && mPressed)
+        {
+            if (!mDragging)
+            {
+                mDragging = true;
+                GetComponentInParent<MapLayer>().HideMapButton();
+            }
+            //画布和屏幕一样大：移动的像素就是内容移动的距离
+            OnScroll(Mathf.Clamp(content.anchoredPosition.y + touch.position.y - mLastY, mMinValue, maxValue));
+            mLastY = touch.position.y;
+        }
+        else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+        {
+            if (mDragging)
+            {
+                GetComponentInParent<MapLayer>().ShowMapButton();
+            }
+            mPressed = mDragging = false;
+        }
+    }
+
+    bool IsOnMap(Vector2 position)
+    {
+        PointerEventData pointerEvent = new PointerEventData(EventSystem.current);
+        pointerEvent.position = position;
+        List<RaycastResult> results = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(pointerEvent, results);
+        return results.Count > 0 && results[0].gameObject.transform.IsChildOf(transform);
     }
 
     void OnClickLevel(GameObject button)

@@ -8,26 +8,27 @@ public abstract class TweenAnimation
 {
     protected GameObject go;
 
-    //超出终点的量，占变化量的比例
-    float mOvershoot;
+    //t + a * t * (1 - t)：a 由超出比例 o 得出，使最高值为 1 + o，t = 1 时回到终点
+    float mBump;
 
     public void Init(GameObject go, bool damping = false)
     {
         this.go = go;
-        mOvershoot = 0;
+        mBump = 0;
         OnInit(go, damping);
     }
 
     public void Animate(float t)
     {
-        DoAnimation(t + mOvershoot * Mathf.Sin(Mathf.PI * t) * t);
+        DoAnimation(t + mBump * t * (1 - t));
     }
 
     /// <param name="valueDelta">How much the value changes.</param>
     /// <param name="overshoot">How far past its end the value goes, in the same units.</param>
     protected void SetDampingValueDelta(float valueDelta, float overshoot)
     {
-        mOvershoot = valueDelta == 0 ? 0 : overshoot / Mathf.Abs(valueDelta);
+        float o = valueDelta == 0 ? 0 : overshoot / Mathf.Abs(valueDelta);
+        mBump = o <= 0 ? 0 : 1 + 2 * o + 2 * Mathf.Sqrt(o + o * o);
     }
 
     protected abstract void OnInit(GameObject go, bool damping);

@@ -62,6 +62,32 @@ public class AnimationTests : GameTest
         Assert.Equal(1f, group.GetComponent<Image>().color.a);
     }
 
+    class Shift : TweenAnimation
+    {
+        public float value;
+        protected override void OnInit(GameObject go, bool damping) { if (damping) SetDampingValueDelta(100, 10); }
+        protected override void DoAnimation(float t) { value = 100 * t; }
+    }
+
+    [Fact]
+    public void DampedTweenGoesPastItsEndByTheOvershootAndSettles()
+    {
+        var tween = new Shift();
+        var go = new GameObject("x");
+        tween.Init(go, true);
+        float highest = 0;
+        for (int i = 0; i <= 100; i++)
+        {
+            tween.Animate(i / 100f);
+            highest = Mathf.Max(highest, tween.value);
+        }
+        Assert.InRange(highest, 109.9f, 110.01f);
+        Assert.Equal(100f, tween.value, 3);
+        tween.Init(go, false);
+        tween.Animate(0.5f);
+        Assert.Equal(50f, tween.value, 3);
+    }
+
     [Fact]
     public void SceneSwitchShowsTheMaskLoadsTheSceneAndHidesTheMaskAfterEntering()
     {

@@ -53,6 +53,8 @@ public class DialogTests : GameTest
         Assert.Equal(25, view.emitter.bubbleCount);
         Assert.Equal(LevelUtils.LoadLevel(1).stagedBubbles.Count(b => b != null), TestLevel.Bubbles(view).Count);
 
+        Assert.False(Host.Click("PauseButton")); // under the level's info dialog
+        Host.Run(2f);
         Click("PauseButton");
         Click("Home");
         Assert.NotNull(Find<MapLayer>());

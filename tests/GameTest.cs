@@ -40,6 +40,12 @@ public abstract class GameTest
         return Object.FindObjectOfType<GameView>();
     }
 
+    /// Runs a command line as the player reads it.
+    protected static void Command(string line)
+    {
+        Assert.True(Program.Run(line.Split(' ')));
+    }
+
     /// The screen pixel showing a world point.
     protected static Vector2 Screen(Vector3 world)
     {

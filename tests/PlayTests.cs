@@ -39,20 +39,56 @@ public class PlayTests : GameTest
     {
         var view = PlayLevel(1);
         var tipLine = view.emitter.tipLine;
-        Host.TouchDown(Screen(new Vector3(-3f, -5.2f)));
-        Host.Step();
-        Host.Step();
+        Command("down 240 440"); // world (-3, -5.2)
+        Command("wait 0.02");
         Assert.True(tipLine.gameObject.activeSelf);
         var shown = view.emitter.tipLinePoints.Where(p => p.GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder > -110).ToList();
         Assert.Contains(shown, p => p.transform.position.x < -4.3f);
         Assert.True(shown.Last().transform.position.x > -4f);
 
-        Host.TouchMove(Screen(new Vector3(-5f, -7f)));
-        Host.Step();
+        Command("move 40 260"); // world (-5, -7): too flat to aim
         Assert.False(tipLine.gameObject.activeSelf);
-        Host.TouchUp();
-        Host.Step();
+        Command("up");
         Assert.NotNull(view.emitter.firstBubble);
+
+        var first = view.emitter.firstBubble;
+        Command("down 300 1500");
+        Command("move 240 440");
+        Command("up");
+        Command("wait 0.1");
+        Assert.True(first.transform.position.x < -0.5f);
+        Assert.Equal(24, view.emitter.bubbleCount);
+    }
+
+    [Fact]
+    public void TouchesOnDialogsAndOnTheGamesButtonsShootNothing()
+    {
+        var view = PlayLevel(1);
+        var first = view.emitter.firstBubble;
+        Click("PauseButton");
+        TestLevel.Shoot(view.GetCellCenterWorldPosition(3, 5));
+        Assert.Same(first, view.emitter.firstBubble);
+        Click("Exit");
+        Host.Tap(new Vector2(80, 1820)); // the PauseButton's pixel
+        Host.Run(1f);
+        Assert.Same(first, view.emitter.firstBubble);
+        Assert.Equal(25, view.emitter.bubbleCount);
+        TestLevel.Shoot(view.GetCellCenterWorldPosition(3, 5));
+        Assert.Equal(24, view.emitter.bubbleCount);
+    }
+
+    [Fact]
+    public void RipplingBubbleStaysOnItsCellWhileTheBoardMoves()
+    {
+        var view = PlayLevel(1);
+        var bubble = TestLevel.Bubbles(view)[0];
+        var cell = bubble.transform.localPosition;
+        bubble.GetComponent<RippleEffector>().AddForce(Vector2.up);
+        Host.Step();
+        Host.Step();
+        view.board.transform.position += new Vector3(0, 1f, 0);
+        Host.Run(0.5f);
+        Assert.True(cell == bubble.transform.localPosition, cell + " " + bubble.transform.localPosition);
     }
 
     [Fact]
@@ -160,7 +196,7 @@ public class PlayTests : GameTest
         StartGame();
         PlayerPrefs.SetInt("test_level", 3);
         Click("Level1");
-        Host.Run(2f);
+        Host.Run(4f);
         Assert.False(PlayerPrefs.HasKey("test_level"));
         Assert.Equal(LevelUtils.LoadLevel(3).stagedBubbles.Count(b => b != null), TestLevel.Bubbles(Find<GameView>()).Count);
 

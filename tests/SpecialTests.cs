@@ -161,6 +161,25 @@ public class SpecialTests : GameTest
     }
 
     [Fact]
+    public void LostLevelOffersNoTenMovesThatCouldNotBeShot()
+    {
+        var view = PlayBlock("_ _ _ _ _ _ _ _ _ _ R", 11);
+        TestLevel.SetFirstColor(view, BubbleModel.Color.Yellow);
+        TestLevel.Shoot(view.GetCellCenterWorldPosition(3, 0));
+        Assert.True(BuyNormalBubbleTip.Instance.buyBtn.gameObject.activeSelf);
+        view.emitter.bubbleCount = 1;
+        TestLevel.SetFirstColor(view, BubbleModel.Color.Purple);
+        TestLevel.Shoot(view.GetCellCenterWorldPosition(3, 0));
+        Click("Exit");
+        Click("Exit");
+        Host.Run(0.5f);
+        Assert.Null(Find<RestartGame>());
+        PrefsHelper.Instance.AddCoins(100);
+        Assert.False(Host.Click("BuyButton"));
+        Assert.Equal(100, PrefsHelper.Instance.GetCoins());
+    }
+
+    [Fact]
     public void ClosingTheLostLevelsOfferAsksToRestart()
     {
         var view = PlayBlock("_ _ _ _ _ _ _ _ _ _ R", 1);

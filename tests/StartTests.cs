@@ -71,17 +71,30 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void SideButtonsSlideOutAndBack()
+    public void DraggingTheMapScrollsItWithinTheGradeAndSlidesTheSideButtonsOutAndBack()
     {
         StartGame();
+        var map = Find<MapScrollRectController>();
         var left = GameObject.Find("Left").transform;
-        var start = left.position;
-        Find<MapLayer>().HideMapButton();
-        Host.Run(2f);
-        Assert.True(left.position.x < start.x);
-        Find<MapLayer>().ShowMapButton();
-        Host.Run(2f);
-        Assert.Equal(start.x, left.position.x, 3);
+        float startX = left.position.x, startY = map.content.anchoredPosition.y;
+        Command("down 540 1200");
+        Command("move 540 1100");
+        Assert.Equal(startY - 100, map.content.anchoredPosition.y, 2);
+        Command("wait 0.5");
+        Assert.Equal(startX - 2.2f, left.position.x, 3); // its width + 20 px
+        Command("move 540 -30000");
+        Assert.Equal(map.limitValues[0], map.content.anchoredPosition.y, 2);
+        Command("move 540 30000");
+        Assert.Equal(map.maxValue, map.content.anchoredPosition.y, 2);
+        Command("up");
+        Command("wait 0.5");
+        Assert.Equal(startX, left.position.x, 3);
+
+        Click("Setting");
+        Command("down 540 1200");
+        Command("move 540 1000");
+        Command("up");
+        Assert.Equal(map.maxValue, map.content.anchoredPosition.y, 2);
     }
 
     [Fact]

@@ -50,7 +50,8 @@ public static class Program
 
     static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-    static bool Run(string[] words)
+    /// Runs one command (its words); false on quit.
+    public static bool Run(string[] words)
     {
         switch (words[0])
         {
@@ -59,6 +60,18 @@ public static class Program
                 break;
             case "touch":
                 Host.Tap(new Vector2(Number(words[1]), Number(words[2])));
+                break;
+            case "down":
+                Host.TouchDown(new Vector2(Number(words[1]), Number(words[2])));
+                Host.Step();
+                break;
+            case "move":
+                Host.TouchMove(new Vector2(Number(words[1]), Number(words[2])));
+                Host.Step();
+                break;
+            case "up":
+                Host.TouchUp();
+                Host.Step();
                 break;
             case "click":
                 if (Host.Click(words[1])) Host.Run(CLICK_SECONDS);
@@ -73,7 +86,7 @@ public static class Program
             case "quit":
                 return false;
             default:
-                Console.WriteLine("commands: wait S | touch X Y | click NAME | key NAME | dump [NAME] | quit");
+                Console.WriteLine("commands: wait S | touch X Y | down X Y | move X Y | up | click NAME | key NAME | dump [NAME] | quit");
                 break;
         }
         return true;

@@ -7,8 +7,8 @@ public class iTween : MonoBehaviour
 {
     public enum EaseType { linear, easeOutQuad }
 
-    bool isValue, isLocal, done;
-    Vector3 startPos, endPos;
+    bool isValue, isLocal, isBy, done;
+    Vector3 startPos, endPos, moved;
     float from, to, duration, elapsed;
     EaseType ease;
     GameObject updateTarget, completeTarget;
@@ -66,10 +66,12 @@ public class iTween : MonoBehaviour
         }
         else
         {
-            t.startPos = t.isLocal ? target.transform.localPosition : target.transform.position;
+            // MoveBy moves by each frame's step from zero to the amount, so a parent moving meanwhile carries the object
+            t.isBy = by;
+            t.startPos = by ? Vector3.zero : t.isLocal ? target.transform.localPosition : target.transform.position;
             Vector3 v = by ? (args.Contains("amount") ? Vec(args["amount"]) : Vector3.zero)
                            : (args.Contains("position") ? Vec(args["position"]) : t.startPos);
-            t.endPos = by ? t.startPos + v : v;
+            t.endPos = v;
             distance = Vector3.Distance(t.startPos, t.endPos);
         }
 
@@ -124,6 +126,12 @@ public class iTween : MonoBehaviour
         else
         {
             Vector3 pos = last ? endPos : startPos + (endPos - startPos) * k;
+            if (isBy)
+            {
+                Vector3 step = pos - moved;
+                moved = pos;
+                pos = (isLocal ? transform.localPosition : transform.position) + step;
+            }
             if (isLocal) transform.localPosition = pos;
             else transform.position = pos;
             Send(updateTarget, onUpdate, hasUpdateParams, updateParams);

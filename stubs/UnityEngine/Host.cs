@@ -64,7 +64,7 @@ namespace UnityEngine.StandIn
         }
 
         /// The active objects below the named one (all roots when null), one a line, indented: name,
-        /// world position of non-UI objects, sprite name, Text contents.
+        /// world position of non-UI objects, screen pixel of UI objects' centres, sprite name, Text contents.
         public static string Dump(string name = null)
         {
             var sb = new StringBuilder();
@@ -90,6 +90,11 @@ namespace UnityEngine.StandIn
                 var p = t.position;
                 sb.Append(string.Format(CultureInfo.InvariantCulture, " ({0:0.##}, {1:0.##})", p.x, p.y));
             }
+            else if (t.GetComponentInParent<GraphicRaycaster>() is GraphicRaycaster raycaster)
+            {
+                var p = raycaster.WorldToScreen(t.position);
+                sb.Append(string.Format(CultureInfo.InvariantCulture, " @({0:0}, {1:0})", p.x, p.y));
+            }
             var sr = t.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled && sr.sprite != null) sb.Append(" [").Append(sr.sprite.name).Append(']');
             var image = t.GetComponent<Image>();
@@ -100,15 +105,27 @@ namespace UnityEngine.StandIn
             foreach (Transform c in t) if (c.gameObject.activeSelf) Dump(c, depth + 1, sb);
         }
 
-        /// Invokes onClick of the newest active, interactable Button whose scene path ends with the name; false when none.
+        /// Invokes onClick of the newest active, interactable Button whose scene path ends with the name and that a touch
+        /// at its centre would reach (on screen, not under another graphic); false when none.
         public static bool Click(string name)
         {
             var button = Engine.SceneObjects(typeof(Button), false).Cast<Button>()
-                .Where(b => b.interactable && (b.name == name || PathOf(b.transform).EndsWith("/" + name)))
+                .Where(b => b.interactable && (b.name == name || PathOf(b.transform).EndsWith("/" + name)) && Reachable(b))
                 .OrderBy(b => b.GetInstanceID()).LastOrDefault();
             if (button == null) return false;
             button.onClick.Invoke();
             return true;
+        }
+
+        static bool Reachable(Button button)
+        {
+            var raycaster = button.GetComponentInParent<GraphicRaycaster>();
+            if (raycaster == null) return false;
+            var point = raycaster.WorldToScreen(button.transform.position);
+            if (point.x < 0 || point.x >= Screen.width || point.y < 0 || point.y >= Screen.height) return false;
+            var hits = new List<EventSystems.RaycastResult>();
+            EventSystems.EventSystem.Raycast(new EventSystems.PointerEventData(null) { position = point }, hits);
+            return hits.Count > 0 && hits[0].gameObject.transform.IsChildOf(button.transform);
         }
     }
 }

@@ -218,6 +218,7 @@ namespace UnityEngine
         public float width { get; set; }
         public float height { get; set; }
         public Vector2 size => new Vector2(width, height);
+        public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
     }
 
     public static class Mathf

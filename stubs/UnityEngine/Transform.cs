@@ -51,6 +51,7 @@ namespace UnityEngine
         static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
         public Transform parent { get { return mParent; } set { SetParent(value, true); } }
+        public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t.mParent) if (t == parent) return true; return false; }
         public Transform root { get { var t = this; while (t.mParent != null) t = t.mParent; return t; } }
         public int childCount { get { return mChildren.Count; } }
         public Transform GetChild(int index) { return mChildren[index]; }

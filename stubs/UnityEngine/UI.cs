@@ -1,4 +1,4 @@
-// Stand-in for Unity's uGUI and events (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): data holders; nothing is drawn or hit by raycasts.
+// Stand-in for Unity's uGUI and events (UnityEngine.UI, UnityEngine.EventSystems, UnityEngine.Events): data holders; nothing is drawn, raycasts hit graphics by their rects.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,6 +61,17 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
         public GameObject currentSelectedGameObject { get { return null; } }
         void OnEnable() { current = this; }
+
+        /// The graphics under the point from every active raycaster, the one drawn on top first.
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { Raycast(eventData, raycastResults); }
+
+        internal static void Raycast(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (BaseRaycaster raycaster in Engine.SceneObjects(typeof(BaseRaycaster), false))
+                if (raycaster.enabled) raycaster.Raycast(eventData, raycastResults);
+            raycastResults.Sort((a, b) => a.sortingOrder != b.sortingOrder ? b.sortingOrder.CompareTo(a.sortingOrder) : b.depth.CompareTo(a.depth));
+        }
     }
 
     public class PointerEventData
@@ -72,6 +83,8 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
+        public int sortingOrder;
+        public int depth;
     }
 
     public abstract class BaseRaycaster : UIBehaviour
@@ -141,7 +154,48 @@ namespace UnityEngine.UI
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        /// Nothing is drawn, so nothing is hit.
-        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
+        /// Adds the active graphics of its canvas whose rect holds the screen point, canvases drawn in sorting order,
+        /// graphics in hierarchy order; a disabled canvas hides its graphics.
+        public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            var canvas = GetComponent<Canvas>();
+            if (canvas == null || !canvas.enabled || !gameObject.activeInHierarchy) return;
+            var world = ScreenToWorld(eventData.position);
+            int depth = 0;
+            foreach (var graphic in GetComponentsInChildren<Graphic>())
+            {
+                depth++;
+                var nearest = graphic.GetComponentInParent<Canvas>();
+                if (!graphic.enabled || graphic.rectTransform == null || !Shown(graphic.transform)) continue;
+                if (!graphic.rectTransform.rect.Contains(graphic.transform.InverseTransformPoint(world))) continue;
+                resultAppendList.Add(new RaycastResult
+                {
+                    gameObject = graphic.gameObject,
+                    sortingOrder = canvas.sortingOrder * 10000 + (nearest != canvas ? nearest.sortingOrder : 0),
+                    depth = depth,
+                });
+            }
+        }
+
+        bool Shown(Transform t)
+        {
+            for (; t != transform.parent; t = t.parent)
+                if (t.GetComponent<Canvas>() is Canvas c && !c.enabled) return false;
+            return true;
+        }
+
+        // the canvas covers the screen: its rect is the screen scaled
+        Vector2 Size { get { return ((RectTransform)transform).sizeDelta; } }
+
+        internal Vector3 ScreenToWorld(Vector2 p)
+        {
+            return transform.TransformPoint(new Vector3((p.x / Screen.width - 0.5f) * Size.x, (p.y / Screen.height - 0.5f) * Size.y, 0));
+        }
+
+        internal Vector2 WorldToScreen(Vector3 world)
+        {
+            var local = transform.InverseTransformPoint(world);
+            return new Vector2((local.x / Size.x + 0.5f) * Screen.width, (local.y / Size.y + 0.5f) * Screen.height);
+        }
     }
 }
