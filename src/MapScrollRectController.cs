@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,7 +8,7 @@ using UnityEngine.UI;
 /// The scrolling level map: a button for each level up to the level count, going up from firstLevelY. Scrolls the
 /// content to a level, no higher than the limit of the open grade. An unlocked level's button starts that level; a
 /// button shows its level unlocked as soon as it is. A finger dragged on the map scrolls it within the same limits,
-/// the side buttons slide out while it drags.
+/// the side buttons slide out while it drags and back once the drag has ended and their slide-out too.
 /// </summary>
 public class MapScrollRectController : MonoBehaviour
 {
@@ -30,6 +31,7 @@ public class MapScrollRectController : MonoBehaviour
     bool mPressed;
     bool mDragging;
     float mLastY;
+    Coroutine mShowMapButton;
 
     void Awake()
     {
@@ -75,6 +77,10 @@ public class MapScrollRectController : MonoBehaviour
             if (!mDragging)
             {
                 mDragging = true;
+                if (mShowMapButton != null)
+                {
+                    StopCoroutine(mShowMapButton);
+                }
                 GetComponentInParent<MapLayer>().HideMapButton();
             }
             //画布和屏幕一样大：移动的像素就是内容移动的距离
@@ -85,10 +91,24 @@ public class MapScrollRectController : MonoBehaviour
         {
             if (mDragging)
             {
-                GetComponentInParent<MapLayer>().ShowMapButton();
+                mShowMapButton = StartCoroutine(ShowMapButtonAfterSlideOut());
             }
             mPressed = mDragging = false;
         }
+    }
+
+    //滑出的动画还在时 MapButton.Show 不做事：等它结束再显示
+    IEnumerator ShowMapButtonAfterSlideOut()
+    {
+        MapLayer mapLayer = GetComponentInParent<MapLayer>();
+        foreach (MapButton button in mapLayer.GetComponentsInChildren<MapButton>())
+        {
+            while (iTween.Count(button.gameObject) != 0)
+            {
+                yield return null;
+            }
+        }
+        mapLayer.ShowMapButton();
     }
 
     bool IsOnMap(Vector2 position)

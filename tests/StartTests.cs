@@ -98,6 +98,21 @@ public class StartTests : GameTest
     }
 
     [Fact]
+    public void FlickedMapBringsTheSideButtonsBackOnceTheyHaveSlidOut()
+    {
+        StartGame();
+        var left = GameObject.Find("Left").transform;
+        float startX = left.position.x;
+        Command("down 540 1000");
+        Command("move 540 1300");
+        Command("up");
+        Command("wait 1");
+        Assert.Equal(startX, left.position.x, 3);
+        Click("Setting");
+        Assert.NotNull(Find<SettingDialog>());
+    }
+
+    [Fact]
     public void MapButtonsOpenTheirDialogsAndBackClosesThem()
     {
         StartGame();
