@@ -431,6 +431,8 @@ public class Bubble : MonoBehaviour
         {
             GetComponent<BubbleMovement>().DestroyTrailDelay();
         }
+        gameView.BubbleStop(this);
+        effectEnd = true;
     }
 
     private void DestroyTrail()
@@ -547,7 +549,7 @@ public class Bubble : MonoBehaviour
 
     IEnumerator DestroySelfDelay()
     {
-        // Holds the shot bubble until its own effect coroutine sets effectEnd, so it outlives
+        // Holds the shot bubble until its own effect coroutine (or ColorMatched) sets effectEnd, so it outlives
         // every wave it triggers. Those coroutines set effectEnd to false before calling
         // SelfBlast; reversing that order could let a leftover true destroy the bubble at once.
         yield return new WaitUntil(() => { bool t = true; return effectEnd == t; });

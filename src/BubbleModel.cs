@@ -57,7 +57,6 @@ public class BubbleModel
 
 	public static BubbleModel CreateRandomBubbleModel(Color[] colorRange = null) {
 		BubbleModel model = new BubbleModel ();
-		UnityEngine.Random.InitState (DateTime.Now.Millisecond);
 		model.colors = new Color[1];
 		if(colorRange == null || colorRange.Length == 0) {
 			model.colors [0] = (Color) UnityEngine.Random.Range (1, System.Enum.GetValues (typeof (Color)).Length);
@@ -133,7 +132,7 @@ public class BubbleModel
             model.specialEffectTypes = new SpecialEffectType[0];
         if (specialEffectTypesRate != null && specialEffectTypesRate.Length > 0)
         {
-            List<SpecialEffectType> types = new List<SpecialEffectType>();
+            List<SpecialEffectType> types = new List<SpecialEffectType>(model.specialEffectTypes);
             for (int i = 0; i < specialEffectTypesRate.Length; i++)
             {
                 if (UnityEngine.Random.Range(0, 100) < specialEffectTypesRate[i])

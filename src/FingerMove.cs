@@ -13,7 +13,7 @@ public class FingerMove : MonoBehaviour
 	{
 		if (currentTime < moveTime)
 		{
-			transform.position += speed;
+			transform.position += speed * Time.deltaTime;
 			currentTime += Time.deltaTime;
 		}
 		else

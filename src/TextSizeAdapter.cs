@@ -26,6 +26,6 @@ public class TextSizeAdapter : MonoBehaviour {
     static private float fitToCell(float x, float cellSize)
     {
         if (cellSize < 1) return x;
-        return Mathf.Floor((x + cellSize - 1) / cellSize) * cellSize;
+        return Mathf.Ceil(x / cellSize) * cellSize;
     }
 }

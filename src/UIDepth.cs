@@ -21,7 +21,7 @@ public class UIDepth : MonoBehaviour {
             c.overrideSorting = true;
             c.sortingOrder = this.order + rootOrder;
         } else {
-            SetRenderOrder(transform, rootOrder - this.rootOrder);
+            SetRenderOrder(transform, rootOrder - Mathf.Max(this.rootOrder, 0));
         }
 
         this.rootOrder = rootOrder;

@@ -48,7 +48,7 @@ public class ComponentTests : GameTest
     {
         var finger = new GameObject("finger").AddComponent<FingerMove>();
         finger.moveTime = 0.5f;
-        finger.speed = new Vector3(0.1f, 0, 0);
+        finger.speed = new Vector3(6f, 0, 0);
         Host.Run(0.45f);
         Assert.True(finger.transform.position.x > 2f);
         Host.Run(0.6f);

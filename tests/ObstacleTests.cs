@@ -121,5 +121,8 @@ public class ObstacleTests : GameTest
         }
         Assert.InRange(chains, trials * 0.2, trials * 0.4);
         Assert.InRange(waters, trials * 0.1, trials * 0.3);
+
+        var chained = new BubbleModel { colors = new[] { BubbleModel.Color.Red }, specialEffectTypes = new[] { BubbleModel.SpecialEffectType.Chain }, specialEffectTypesRate = new[] { 0, 0, 0, 0, 100 } };
+        Assert.Equal(new[] { BubbleModel.SpecialEffectType.Chain, BubbleModel.SpecialEffectType.Water }, chained.Instantiate().specialEffectTypes);
     }
 }

@@ -23,6 +23,9 @@ public class PlayTests : GameTest
         Assert.Null(Find<GameInfoDialog>());
         Assert.True(view.emitter.guideFinger.gameObject.activeSelf);
         Assert.Empty(Host.Errors);
+
+        var loaded = Enumerable.Range(0, 30).Select(i => BubbleModel.CreateRandomBubbleModel(view.stagingColors).colors[0]);
+        Assert.Equal(view.stagingColors.Length, loaded.Distinct().Count());
     }
 
     [Fact]
@@ -104,6 +107,14 @@ public class PlayTests : GameTest
         Assert.Equal("19", GameObject.Find("Moves").GetComponent<Text>().text);
         Assert.NotNull(view.emitter.firstBubble);
         Assert.Empty(Host.Errors);
+
+        var shot = view.emitter.firstBubble;
+        shot.transform.position = view.GetCellCenterWorldPosition(0, 2);
+        shot.ColorMatched();
+        Host.Run(1f);
+        Assert.True(shot == null);
+        Assert.Null(view.GetBubbleAtCell(0, 1));
+        Assert.NotNull(view.emitter.firstBubble);
     }
 
     [Fact]

@@ -110,7 +110,7 @@ namespace DebugUtils
 				transform.Find ("Y/Text").GetComponent<TextMesh> (),
 			};
 
-			previousPos = transform.position;
+			previousPos = transform.parent.position;
 		}
 
 		void Start ()
