@@ -90,7 +90,7 @@ public class Bubble : MonoBehaviour
         _renderObject.transform.localPosition = new Vector3();
         CreateEffect(power);
         // The same -90 order as color bubbles, so shot and board bubbles sort alike.
-        gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = -90;
+        gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = GameView.BUBBLE_SORTING_ORDER;
     }
 
     private void CreateEffect(SuperPower power)
@@ -133,7 +133,7 @@ public class Bubble : MonoBehaviour
                 }
             }
         }
-        gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = -90;
+        gameObject.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = GameView.BUBBLE_SORTING_ORDER;
     }
 
     public void BubbleEndBottom()
@@ -161,7 +161,7 @@ public class Bubble : MonoBehaviour
         }
         // Cleared after dispatch so one landing reports only once.
         onBubbleHit = null;
-        GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = -90;
+        GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = GameView.BUBBLE_SORTING_ORDER;
     }
 
     public void BeamHit(Bubble[] bubbles)
@@ -506,7 +506,7 @@ public class Bubble : MonoBehaviour
                 GameMain.Instance.PlaySound("pop");
             }
             // Effects sort at -80, above the -90 bubble groups, so they draw over the bubbles.
-            newEffect.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = -80;
+            newEffect.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = GameView.EFFECT_SORTING_ORDER;
             newEffect.transform.position = transform.position;
             newEffect.AddComponent<DestroyDelay>();
             StartCoroutine(DestroySelfDelay());
@@ -538,7 +538,7 @@ public class Bubble : MonoBehaviour
                             newWave = Instantiate(Resources.Load<GameObject>(Bubble.effectDir + "GeneralExplosion"));
                             break;
                     }
-                    newWave.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = -80;
+                    newWave.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = GameView.EFFECT_SORTING_ORDER;
                     newWave.transform.position = transform.position;
                     newWave.AddComponent<DestroyDelay>();
                 }

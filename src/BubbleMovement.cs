@@ -67,12 +67,12 @@ public class BubbleMovement : MonoBehaviour
 
     void ChangeSort()
     {
-        GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = -90;
+        GetComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = GameView.BUBBLE_SORTING_ORDER;
     }
 
     void AddTrail()
     {
-        _trail = Instantiate(Resources.Load<GameObject>("Effects/NewBubble/BubbleTrail"));
+        _trail = Instantiate(Resources.Load<GameObject>(Bubble.effectDir + "BubbleTrail"));
         _trail.transform.parent = transform;
         _trail.transform.localPosition = Vector3.zero;
 

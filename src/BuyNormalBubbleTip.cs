@@ -41,6 +41,6 @@ public class BuyNormalBubbleTip : MonoBehaviour {
         msg.arg1 = 2; //gem
         msg.arg2 = 13; //额外10步的价格
         msg.extra = "Get +10 extra moves";
-        LayerManager.sInstance.PushLayer("BubbleBuyDialog", msg);
+        LayerManager.sInstance.PushLayer(LayerDef.LAYER_BUBBLEBUYDIALOG, msg);
     }
 }

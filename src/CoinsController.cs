@@ -18,7 +18,7 @@ public class CoinsController : MonoBehaviour
 
     public void OnCoinsNumChange(string key)
     {
-        if (key == "coins_num")
+        if (key == PrefsKeyDef.COINS_NUM)
         {
             m_CoinsNumText.text = string.Empty + PrefsHelper.Instance.GetCoins();
         }
@@ -31,7 +31,7 @@ public class CoinsController : MonoBehaviour
 
     public void GoToStore()
     {
-        LayerManager.sInstance.PushLayer("StoreDialog");
+        LayerManager.sInstance.PushLayer(LayerDef.LAYER_STOREDIALOG);
     }
 
     public void SetParent(Transform parent)

@@ -139,7 +139,7 @@ public class Emitter : MonoBehaviour
         }
         set
         {
-            Prefs.Instance.SetInt("beam_count", value);
+            Prefs.Instance.SetInt(PrefsKeyDef.BEAM_COUNT, value);
             this.beamCount = value;
             UpdateBeamText();
         }
@@ -153,7 +153,7 @@ public class Emitter : MonoBehaviour
         }
         set
         {
-            Prefs.Instance.SetInt("bomb_count", value);
+            Prefs.Instance.SetInt(PrefsKeyDef.BOMB_COUNT, value);
             this.bombCount = value;
             UpdateBombText();
         }
@@ -173,7 +173,7 @@ public class Emitter : MonoBehaviour
         bubbleCount += count;
         if(count == 5)
         {
-            UpdateBeamEnergy(7, false);
+            UpdateBeamEnergy(GameView.EnergyBeam_TotalCount, false);
             gameView.StartGame(false);
         }
         else
@@ -349,8 +349,8 @@ public class Emitter : MonoBehaviour
 
     public void InitParam()
     {
-        BombCount = Prefs.Instance.GetInt("bomb_count", 0);
-        BeamCount = Prefs.Instance.GetInt("beam_count", 0);
+        BombCount = Prefs.Instance.GetInt(PrefsKeyDef.BOMB_COUNT, 0);
+        BeamCount = Prefs.Instance.GetInt(PrefsKeyDef.BEAM_COUNT, 0);
         dropBubbleCount = 0;
         UpdateBombEnergy(0, true);
         UpdateBeamEnergy(0, true);
@@ -514,7 +514,7 @@ public class Emitter : MonoBehaviour
 
     private void AddBeamBubbleCount(int hitBubbleCount, Bubble.SuperPower power)
     {
-        if(hitBubbleCount <= 0 && beamBubbleCount < 7)
+        if(hitBubbleCount <= 0 && beamBubbleCount < GameView.EnergyBeam_TotalCount)
         {
             UpdateBeamEnergy(0, true);
         }
@@ -751,7 +751,7 @@ public class Emitter : MonoBehaviour
 
     private bool UseBombBubble()
     {
-        if(dropBubbleCount >= 20)
+        if(dropBubbleCount >= GameView.EnergyBomb_TotalCount)
         {
             UpdateBombEnergy(0, true);
             canSwitchSpecial = false;
@@ -763,7 +763,7 @@ public class Emitter : MonoBehaviour
         else
         {
             SetMsg(0);
-            LayerManager.sInstance.PushLayer("BubbleBuyDialog", gameView.msg);
+            LayerManager.sInstance.PushLayer(LayerDef.LAYER_BUBBLEBUYDIALOG, gameView.msg);
             return false;
         }
         return true;
@@ -936,7 +936,7 @@ public class Emitter : MonoBehaviour
 
     private bool UseBeamBubble()
     {
-        if(beamBubbleCount >= 7)
+        if(beamBubbleCount >= GameView.EnergyBeam_TotalCount)
         {
             UpdateBeamEnergy(0, true);
             canSwitchSpecial = false;
@@ -948,7 +948,7 @@ public class Emitter : MonoBehaviour
         else
         {
             SetMsg(1);
-            LayerManager.sInstance.PushLayer("BubbleBuyDialog", gameView.msg);
+            LayerManager.sInstance.PushLayer(LayerDef.LAYER_BUBBLEBUYDIALOG, gameView.msg);
             return false;
         }
         return true;
@@ -982,14 +982,14 @@ public class Emitter : MonoBehaviour
         }
         dropBubbleCount += dropCount;
         if(clear) dropBubbleCount = 0;
-        if(dropBubbleCount >= 20)
+        if(dropBubbleCount >= GameView.EnergyBomb_TotalCount)
         {
-            if(dropBubbleCount - dropCount < 20)
+            if(dropBubbleCount - dropCount < GameView.EnergyBomb_TotalCount)
             {
                 GameMain.Instance.PlaySound("energy");
             }
             energyBombCount = 1;
-            dropBubbleCount = 20;
+            dropBubbleCount = GameView.EnergyBomb_TotalCount;
             bombFullEffect.SetActive(true);
             bombIcon.sprite = bombIconImg[1];
         }
@@ -999,7 +999,7 @@ public class Emitter : MonoBehaviour
             bombFullEffect.SetActive(false);
             UpdateBombText();
         }
-        ChangeBombImgPosition(dropBubbleCount*1f/20f);
+        ChangeBombImgPosition(dropBubbleCount*1f/GameView.EnergyBomb_TotalCount);
     }
 
     private void ChangeBombImgPosition(float rate)
@@ -1028,14 +1028,14 @@ public class Emitter : MonoBehaviour
         }
         beamBubbleCount += beamCount;
         if(clear) beamBubbleCount = 0;
-        if(beamBubbleCount >= 7)
+        if(beamBubbleCount >= GameView.EnergyBeam_TotalCount)
         {
-            if(beamBubbleCount - beamCount < 7)
+            if(beamBubbleCount - beamCount < GameView.EnergyBeam_TotalCount)
             {
                 GameMain.Instance.PlaySound("energy");
             }
             energyBeamCount = 1;
-            beamBubbleCount = 7;
+            beamBubbleCount = GameView.EnergyBeam_TotalCount;
             beamFullEffect.SetActive(true);
             beamIcon.sprite = beamIconImg[1];
         }
@@ -1045,7 +1045,7 @@ public class Emitter : MonoBehaviour
             beamFullEffect.SetActive(false);
             UpdateBeamText();
         }
-        ChangeBeamImgPosition(beamBubbleCount*1f/7f);
+        ChangeBeamImgPosition(beamBubbleCount*1f/GameView.EnergyBeam_TotalCount);
     }
 
     private void ChangeBeamImgPosition(float rate)

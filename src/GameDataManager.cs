@@ -51,8 +51,8 @@ public class GameDataManager : MonoBehaviour
         }
         if (num > 0)
         {
-            Prefs.Instance.SetInt("bomb_count", num);
-            Prefs.Instance.SetInt("beam_count", num);
+            Prefs.Instance.SetInt(PrefsKeyDef.BOMB_COUNT, num);
+            Prefs.Instance.SetInt(PrefsKeyDef.BEAM_COUNT, num);
         }
 		StartCoroutine(InitIAP());
 		GameAnalyticsSDK.GameAnalytics.Initialize();

@@ -45,7 +45,7 @@ public class GameLayer : LayerMain
             mGameView.PlayLevel(PrefsHelper.Instance.GetCurrentLevelId());
         }
 
-        m_GameMain.PushLayer("GameInfoDialog");
+        m_GameMain.PushLayer(LayerDef.LAYER_GAMEINFODIALOG);
     }
 
     void ShowMask(bool state)
@@ -66,12 +66,12 @@ public class GameLayer : LayerMain
         switch (go.name)
         {
             case "PauseButton":
-                m_GameMain.PushLayer("GameSettingDialog");
+                m_GameMain.PushLayer(LayerDef.LAYER_GAMESETTINGDIALOG);
                 break;
             case "pass":
                 PrefsHelper.Instance.SetLevelScore(PrefsHelper.Instance.GetCurrentLevelId(), 1);
                 PrefsHelper.Instance.SetCurrentLevelId(PrefsHelper.Instance.GetCurrentLevelId() + 1);
-                PushLayer("Map");
+                PushLayer(LayerDef.LAYER_MAP);
                 break;
             default:
                 break;

@@ -803,7 +803,7 @@ public class GameView : MonoBehaviour
 		GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Fail, "Level " + (id + 1));
 		_emitter.SetMsg(3);
 		BuyNormalBubbleTip.Instance.HideBuyButton(false);
-		LayerManager.sInstance.PushLayer("BubbleBuyDialog", msg);
+		LayerManager.sInstance.PushLayer(LayerDef.LAYER_BUBBLEBUYDIALOG, msg);
 	}
 
 	void Win() {
@@ -816,7 +816,7 @@ public class GameView : MonoBehaviour
 		if (onWin != null) {
 			onWin(false);
 		}
-		LayerManager.sInstance.PushLayer("CompleteWindow");
+		LayerManager.sInstance.PushLayer(LayerDef.LAYER_COMPLETE);
 	}
 
 	bool HasStagedColoredBubbles() {

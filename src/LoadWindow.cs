@@ -13,6 +13,6 @@ public class LoadWindow : LayerMain
     IEnumerator ShowNextWindow()
     {
         yield return new WaitForSeconds(1);
-        m_GameMain.PushLayer("Game");
+        m_GameMain.PushLayer(LayerDef.LAYER_GAME);
     }
 }

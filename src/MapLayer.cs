@@ -41,7 +41,7 @@ public class MapLayer : LayerMain
 
     void SetDailyRewardImage()
     {
-        string lastTime = Prefs.Instance.GetString("daily_reward");
+        string lastTime = Prefs.Instance.GetString(PrefsKeyDef.DAILY_REWARD);
         string today = TimeHelper.GetDateNow();
         if (lastTime.Equals(today))
         {
@@ -50,9 +50,9 @@ public class MapLayer : LayerMain
         else
         {
             dailyImage.sprite = dailyRewardImage[0];
-            if (Prefs.Instance.GetBool("daily_reward_start"))
+            if (Prefs.Instance.GetBool(PrefsKeyDef.DAILY_REWARD_START))
             {
-                m_GameMain.PushLayer("DailyRewardDialog");
+                m_GameMain.PushLayer(LayerDef.LAYER_DAILYREWARDDIALOG);
             }
         }
     }
@@ -129,10 +129,10 @@ public class MapLayer : LayerMain
                 FixViewNewPos(true);
                 break;
             case "Setting":
-                m_GameMain.PushLayer("SettingDialog");
+                m_GameMain.PushLayer(LayerDef.LAYER_SETTINGDIALOG);
                 break;
             case "Daily":
-                m_GameMain.PushLayer("DailyRewardDialog");
+                m_GameMain.PushLayer(LayerDef.LAYER_DAILYREWARDDIALOG);
                 break;
             case "Evaluate":
                 GotoAppStore();

@@ -7,7 +7,7 @@ public class QuitDialog : Dialog
     public static Dialog Show()
     {
         GameMain gameMain = GameObject.FindObjectOfType<GameMain>();
-        var prefab = ResourceManager.LoadPrefab("Layers/Prefab/Dialogs/" + PATH);
+        var prefab = ResourceManager.LoadPrefab(ResourceDef.DIALOGS + PATH);
         var dialog = gameMain.AddLayer(prefab) as Dialog;
         dialog.m_GameMain = gameMain;
         return dialog;

@@ -40,7 +40,7 @@ public class QuitGame : Dialog
         {
             case "Home":
                 Dismiss();
-                m_GameMain.PushLayer("Map");
+                m_GameMain.PushLayer(LayerDef.LAYER_MAP);
                 break;
             case "Restart":
                 Dismiss();
@@ -59,13 +59,13 @@ public class QuitGame : Dialog
         yield return new WaitForSeconds(0.1f);
         if (state)
         {
-            m_GameMain.PushLayer("LoadGame");
+            m_GameMain.PushLayer(LayerDef.LAYER_LOADGAME);
         }
         else
         {
             gameView.ClearBubbles();
             gameView.PlayLevel(PrefsHelper.Instance.GetCurrentLevelId());
-            m_GameMain.PushLayer("GameInfoDialog");
+            m_GameMain.PushLayer(LayerDef.LAYER_GAMEINFODIALOG);
         }
     }
 }

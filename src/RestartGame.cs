@@ -55,13 +55,13 @@ public class RestartGame : Dialog
         yield return new WaitForSeconds(0.1f);
         if (state)
         {
-            m_GameMain.PushLayer("LoadGame");
+            m_GameMain.PushLayer(LayerDef.LAYER_LOADGAME);
         }
         else
         {
             gameView.ClearBubbles();
             gameView.PlayLevel(PrefsHelper.Instance.GetCurrentLevelId());
-            m_GameMain.PushLayer("GameInfoDialog");
+            m_GameMain.PushLayer(LayerDef.LAYER_GAMEINFODIALOG);
         }
     }
 }

@@ -20,7 +20,7 @@ public class RewardDialog : Dialog
     public static RewardDialog Show(int coinsNum, int coinTipType = 0)
     {
         GameMain gameMain = GameObject.FindObjectOfType<GameMain>();
-        var prefab = ResourceManager.LoadPrefab("Layers/Prefab/Dialogs/" + PATH);
+        var prefab = ResourceManager.LoadPrefab(ResourceDef.DIALOGS + PATH);
         var dialog = gameMain.AddLayer(prefab) as RewardDialog;
         dialog.m_GameMain = gameMain;
         if (coinTipType == 0)

@@ -33,7 +33,7 @@ public class SettingDialog : Dialog
                 // keys.
                 isOn = !GameMain.m_BgmAudioSource.mute;
                 GameMain.m_BgmAudioSource.mute = isOn;
-                Prefs.Instance.SetBool("bgm_mute", isOn);
+                Prefs.Instance.SetBool(PrefsKeyDef.BGM_MUTE, isOn);
                 UpdateButton();
                 break;
             case "SOUND"://开启或关闭音效
@@ -41,7 +41,7 @@ public class SettingDialog : Dialog
                 // the array must be non-empty.
                 isOn = !GameMain.m_SoundAudioSource[0].mute;
                 GameMain.ChangeSound(isOn);
-                Prefs.Instance.SetBool("sound_mute", isOn);
+                Prefs.Instance.SetBool(PrefsKeyDef.SOUND_MUTE, isOn);
                 UpdateButton();
                 break;
             case "Exit":

@@ -20,7 +20,7 @@ public class SlimeObstacle : BubbleObstacle
     {
         render.enabled = false;
         GameObject go = Instantiate(slimeEffect);
-        go.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = -80;
+        go.AddComponent<UnityEngine.Rendering.SortingGroup>().sortingOrder = GameView.EFFECT_SORTING_ORDER;
         go.transform.position = transform.position;
         go.AddComponent<DestroyDelay>();
         GameMain.Instance.PlaySound("slime_bomb");

@@ -24,11 +24,11 @@ public class TipLinePoint : MonoBehaviour
 
         if (count > 0)
         {
-            sortGroup.sortingOrder = -98;
+            sortGroup.sortingOrder = GameView.TIPPOINT_SORTING_ORDER;
             if (isBeam)
             {
                 // Beam markers after a bounce sort at -68, above the -98 used by ordinary ones.
-                sortGroup.sortingOrder = -98+30;
+                sortGroup.sortingOrder = GameView.TIPPOINT_SORTING_ORDER + 30;
             }
         }
         else
