@@ -184,11 +184,10 @@ public class Bubble : MonoBehaviour
         List<Bubble> bubbles = new List<Bubble>();
         Vector3 pos = transform.position;
         Vector2 center = new Vector2(pos.x, pos.y);
-        Vector2 direction = new Vector2(dir.x, dir.y);
         float radius = collider.radius;
         // Casts the full collider radius with unlimited distance, so every bubble the beam's width
         // crosses is returned, in cast order.
-        RaycastHit2D[] hits = Physics2D.CircleCastAll(center, radius, direction, Mathf.Infinity, LayerMask.GetMask("Bubbles"));
+        RaycastHit2D[] hits = Physics2D.CircleCastAll(center, radius, dir, Mathf.Infinity, LayerMask.GetMask("Bubbles"));
         foreach (var hit in hits)
             bubbles.Add(hit.collider.GetComponent<Bubble>());
         return bubbles.ToArray();
@@ -552,7 +551,7 @@ public class Bubble : MonoBehaviour
         // Holds the shot bubble until its own effect coroutine (or ColorMatched) sets effectEnd, so it outlives
         // every wave it triggers. Those coroutines set effectEnd to false before calling
         // SelfBlast; reversing that order could let a leftover true destroy the bubble at once.
-        yield return new WaitUntil(() => { bool t = true; return effectEnd == t; });
+        yield return new WaitUntil(() => effectEnd);
         DestroySelf();
     }
 

@@ -29,9 +29,6 @@ public class BubbleMovement : MonoBehaviour
         var myPos = transform.position;
         Vector2 pos = new Vector2(myPos.x, myPos.y);
         Vector2 velocity = new Vector2(dir.x, dir.y);
-        var myRadius = Bubble.radiusBeforeShoot;
-        var bubbleRadius = bubble.collider.radius;
-
         var bouncePath = new List<Vector3>();
         Vector2 beforeStepPos = default(Vector2);
         bouncePath.Add(myPos);
@@ -205,22 +202,19 @@ public class BubbleMovement : MonoBehaviour
 
     private RaycastHit2D? NormalShootStep(Vector2 pos, Vector2 velocity, ref Vector2 stepEnd)
     {
-        var myPos = pos;
-        var d = velocity;
-        var raidusBeforeShoot = Bubble.radiusBeforeShoot;
         var bubbleRadius = bubble.collider.radius;
         RaycastHit2D? hit = null;
 
-        var hitCast = Physics2D.CircleCast(myPos, raidusBeforeShoot, d, Mathf.Infinity, LayerMask.GetMask("Bubbles"));
+        var hitCast = Physics2D.CircleCast(pos, Bubble.radiusBeforeShoot, velocity, Mathf.Infinity, LayerMask.GetMask("Bubbles"));
         if (hitCast.collider == null)
         {
-            hitCast = Physics2D.CircleCast(myPos, bubbleRadius, d, Mathf.Infinity, LayerMask.GetMask("Bubbles"));
+            hitCast = Physics2D.CircleCast(pos, bubbleRadius, velocity, Mathf.Infinity, LayerMask.GetMask("Bubbles"));
         }
 
-        var hitCast2 = Physics2D.CircleCast(myPos, bubbleRadius, d, Mathf.Infinity, LayerMask.GetMask("Bounds"));
+        var hitCast2 = Physics2D.CircleCast(pos, bubbleRadius, velocity, Mathf.Infinity, LayerMask.GetMask("Bounds"));
         if (hitCast.collider != null)
         {
-            var hits = Physics2D.CircleCastAll(myPos, bubbleRadius, d, Mathf.Infinity, LayerMask.GetMask("Bubbles", "Bounds"));
+            var hits = Physics2D.CircleCastAll(pos, bubbleRadius, velocity, Mathf.Infinity, LayerMask.GetMask("Bubbles", "Bounds"));
 
             foreach (var i in hits)
             {
@@ -255,11 +249,9 @@ public class BubbleMovement : MonoBehaviour
 
     private RaycastHit2D? BeamShootStep(Vector2 pos, Vector2 velocity, ref Vector2 stepEnd)
     {
-        var myPos = new Vector2(pos.x, pos.y);
-        var d = new Vector2(velocity.x, velocity.y);
         var bubbleRadius = bubble.collider.radius;
 
-        var hits = Physics2D.CircleCastAll(myPos, bubbleRadius, d, Mathf.Infinity, LayerMask.GetMask("Bubbles", "Bounds"));
+        var hits = Physics2D.CircleCastAll(pos, bubbleRadius, velocity, Mathf.Infinity, LayerMask.GetMask("Bubbles", "Bounds"));
         int count = 0;
         foreach (var i in hits)
         {

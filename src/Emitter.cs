@@ -288,7 +288,6 @@ public class Emitter : MonoBehaviour
                 Vector3 guidePos = guideFinger.transform.position;
                 Vector2 guidedPosition = new Vector2(guidePos.x, guidePos.y);
                 Vector2 launcherPosition = new Vector2(_firstContainer.position.x, _firstContainer.position.y);
-                Vector3 lp = new Vector3(_firstContainer.position.x, _firstContainer.position.y, 0);
 
                 Vector2 guideDelta = guidedPosition - launcherPosition;
 
@@ -317,7 +316,6 @@ public class Emitter : MonoBehaviour
             Vector3 speedPosition = Camera.main.ScreenToWorldPoint(_screenPosition);
             Vector2 mousePosition = new Vector2(speedPosition.x, speedPosition.y);
             Vector2 launcherPosition = new Vector2(_firstContainer.position.x, _firstContainer.position.y);
-            Vector3 lp = new Vector3(_firstContainer.position.x, _firstContainer.position.y, 0);
 
             Vector2 mouseDelta = mousePosition - launcherPosition;
             Vector3 dir = new Vector3(mouseDelta.x, mouseDelta.y, 0f);
@@ -427,7 +425,7 @@ public class Emitter : MonoBehaviour
 
     private void ShowPointInTipLine(Transform lineRoot, Vector3[] points)
     {
-        bool isBeam = firstBubble.superPower == Bubble.SuperPower.Beam ? true : false;
+        bool isBeam = firstBubble.superPower == Bubble.SuperPower.Beam;
         Vector3 normal = Vector3.zero;
         Vector3 tempNormal = Vector3.zero;
 
@@ -520,8 +518,7 @@ public class Emitter : MonoBehaviour
         }
         else if(hitBubbleCount > 0)
         {
-            int score = 0;
-            score = MathHelper.GetScoreByHit(hitBubbleCount);
+            int score = MathHelper.GetScoreByHit(hitBubbleCount);
             GameScoreManager.Instance.ShowCurrentScore(score);
 
             if(power != Bubble.SuperPower.Beam)
@@ -594,7 +591,7 @@ public class Emitter : MonoBehaviour
         moveToHash.Add("islocal", true);
         moveToHash.Add("position", new Vector3(this._firstContainer.transform.localPosition.x,
             _firstContainer.transform.localPosition.y, firstBubble.transform.localPosition.z));
-        moveToHash.Add("speed", (float)10);
+        moveToHash.Add("speed", 10f);
         moveToHash.Add("easetype", iTween.EaseType.linear);
         moveToHash.Add("oncompletetarget", this.gameObject);
         moveToHash.Add("oncomplete", "OnFirstBubbleEnd");
@@ -663,14 +660,14 @@ public class Emitter : MonoBehaviour
         moveToHash.Add("islocal", true);
         moveToHash.Add("position", new Vector3(this._firstContainer.transform.localPosition.x,
             _firstContainer.transform.localPosition.y, firstBubble.transform.localPosition.z));
-        moveToHash.Add("speed", (float)10);
+        moveToHash.Add("speed", 10f);
         moveToHash.Add("easetype", iTween.EaseType.linear);
         iTween.MoveTo(this.firstBubble.gameObject, moveToHash);
         moveToHash = new Hashtable();
         moveToHash.Add("islocal", true);
         moveToHash.Add("position", new Vector3(this._secondContainer.transform.localPosition.x,
             _secondContainer.transform.localPosition.y, secondBubble.transform.localPosition.z));
-        moveToHash.Add("speed", (float)10);
+        moveToHash.Add("speed", 10f);
         moveToHash.Add("easetype", iTween.EaseType.linear);
         iTween.MoveTo(this.secondBubble.gameObject, moveToHash);
     }

@@ -689,7 +689,7 @@ public class GameView : MonoBehaviour
 	IEnumerator CalculateScore() {
 		yield return new WaitForSeconds(0.2f);
 		while (_emitter.bubbleCount > 0) {
-			var go = Instantiate(remainBubbleEffect, remainBubbleEffectContainer.transform) as GameObject;
+			var go = Instantiate(remainBubbleEffect, remainBubbleEffectContainer.transform);
 			go.AddComponent<DestroyDelay>();
 			_emitter.bubbleCount -= 1;
 			GameMain.Instance.PlaySound("shoot");

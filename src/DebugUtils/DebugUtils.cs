@@ -95,7 +95,7 @@ namespace DebugUtils
 				if (rb != null) {
 					return rb.velocity;
 				} else {
-					return (new Vector2 (base.transform.parent.position.x, base.transform.parent.position.y) - previousPos) / Time.deltaTime;
+					return (new Vector2 (transform.parent.position.x, transform.parent.position.y) - previousPos) / Time.deltaTime;
 				}
 			}
 		}
@@ -115,7 +115,7 @@ namespace DebugUtils
 
 		void Start ()
 		{
-			rb = base.GetComponentInParent<Rigidbody2D> ();
+			rb = GetComponentInParent<Rigidbody2D> ();
 		}
 		// Update is called once per frame
 		void LateUpdate ()
@@ -127,7 +127,7 @@ namespace DebugUtils
 				texts [AXIS_X].text = vel.x.ToString ();
 				texts [AXIS_Y].text = vel.y.ToString ();
 			}
-			previousPos = base.transform.parent.position;
+			previousPos = transform.parent.position;
 		}
 	}
 }
