@@ -52,17 +52,17 @@ public class Bubble : MonoBehaviour
             {
                 _obstacles = new List<BubbleObstacle>();
             }
-            BubbleObstacle bubble = Instantiate(prefab).GetComponent<BubbleObstacle>();
-            bubble.bubble = this;
-            bubble.transform.parent = transform;
+            BubbleObstacle obstacle = Instantiate(prefab).GetComponent<BubbleObstacle>();
+            obstacle.bubble = this;
+            obstacle.transform.parent = transform;
             // Each obstacle sits 0.1 further along negative z than the one before: -0.1, -0.2,
             // -0.3.
-            bubble.transform.localPosition = new Vector3(0, 0, -0.1f * (_obstacles.Count + 1));
-            _obstacles.Add(bubble);
+            obstacle.transform.localPosition = new Vector3(0, 0, -0.1f * (_obstacles.Count + 1));
+            _obstacles.Add(obstacle);
 
             // An overriding obstacle replaces the color sprite. Edit mode needs DestroyImmediate
             // because ExecuteInEditMode runs this outside play.
-            if (bubble.renderMode == BubbleObstacle.RenderMode.Replace && _renderObject != null)
+            if (obstacle.renderMode == BubbleObstacle.RenderMode.Replace && _renderObject != null)
             {
                 if (Application.isPlaying)
                     Destroy(_renderObject);

@@ -216,20 +216,20 @@ public class BubbleMovement : MonoBehaviour
         {
             var hits = Physics2D.CircleCastAll(pos, bubbleRadius, velocity, Mathf.Infinity, LayerMask.GetMask("Bubbles", "Bounds"));
 
-            foreach (var i in hits)
+            foreach (var castHit in hits)
             {
                 if (hit != null)
                 {
                     continue;
                 }
-                if (i.collider.gameObject.layer == LayerMask.NameToLayer("Bounds"))
+                if (castHit.collider.gameObject.layer == LayerMask.NameToLayer("Bounds"))
                 {
-                    hit = i;
+                    hit = castHit;
                     break;
                 }
-                else if (i.collider == hitCast.collider)
+                else if (castHit.collider == hitCast.collider)
                 {
-                    hit = i;
+                    hit = castHit;
                     break;
                 }
             }
@@ -253,12 +253,12 @@ public class BubbleMovement : MonoBehaviour
 
         var hits = Physics2D.CircleCastAll(pos, bubbleRadius, velocity, Mathf.Infinity, LayerMask.GetMask("Bubbles", "Bounds"));
         int count = 0;
-        foreach (var i in hits)
+        foreach (var castHit in hits)
         {
             if (count == hits.Length - 1)
             {
-                stepEnd = i.point + i.normal.normalized * bubbleRadius;
-                return i;
+                stepEnd = castHit.point + castHit.normal.normalized * bubbleRadius;
+                return castHit;
             }
             count++;
         }

@@ -266,11 +266,11 @@ public class Emitter : MonoBehaviour
             PointerEventData pointerEvent = new PointerEventData(EventSystem.current);
             pointerEvent.position = _screenPosition;
             GraphicRaycaster[] graphicRaycasters = UnityEngine.Object.FindObjectsOfTypeAll(typeof(GraphicRaycaster)) as GraphicRaycaster[];
-            List<RaycastResult> ownGraphicRaycasters = new List<RaycastResult>();
+            List<RaycastResult> raycastResults = new List<RaycastResult>();
             foreach (GraphicRaycaster g in graphicRaycasters)
             {
-                g.Raycast(pointerEvent, ownGraphicRaycasters);
-                if (ownGraphicRaycasters.Count > 0)
+                g.Raycast(pointerEvent, raycastResults);
+                if (raycastResults.Count > 0)
                 {
                     _isPressing = shootable = false;
                     break;
@@ -313,8 +313,8 @@ public class Emitter : MonoBehaviour
 
         if (_isPressing || shootable)
         {
-            Vector3 speedPosition = Camera.main.ScreenToWorldPoint(_screenPosition);
-            Vector2 mousePosition = new Vector2(speedPosition.x, speedPosition.y);
+            Vector3 touchWorldPosition = Camera.main.ScreenToWorldPoint(_screenPosition);
+            Vector2 mousePosition = new Vector2(touchWorldPosition.x, touchWorldPosition.y);
             Vector2 launcherPosition = new Vector2(_firstContainer.position.x, _firstContainer.position.y);
 
             Vector2 mouseDelta = mousePosition - launcherPosition;
